@@ -1,0 +1,180 @@
+using Velbezo.Core.Model;
+using Velbezo.Data.Enums;
+using Microsoft.Extensions.Logging;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Velbezo.Core.ViewModel
+{
+    /// <summary>
+    /// Screen for the drinking window and stomach condition. The input is checked here before the
+    /// user moves on to choosing drinks.
+    /// </summary>
+    public class AfterDrinkCalculatorViewModel : BaseInterstitialAdViewModel
+    {
+        readonly List<RadioModel> _defaultStomachContitionsRadioModels;
+        List<RadioModel> stomachContitionsRadioModels;
+        Stomach selectedStomachCondition;
+
+        public AfterDrinkCalculatorViewModel(ILoggerFactory logProvider, IMvxNavigationService navigationService) : base(logProvider, navigationService)
+        {
+            // The radio values 0, 1 and 2 are cast straight to Stomach when the popup is
+            // confirmed, so they must match the enum's numeric values. Neutral is preselected to
+            // agree with the initial selectedStomachCondition.
+            _defaultStomachContitionsRadioModels = new List<RadioModel>
+            {
+                new RadioModel(GetTranslation(LanguageKey.settings_empty_stomach),0,false),
+                new RadioModel(GetTranslation(LanguageKey.settings_neutral_stomach),1,true),
+                new RadioModel(GetTranslation(LanguageKey.settings_full_stomach),2,false)
+            };
+
+            stomachContitionsRadioModels = _defaultStomachContitionsRadioModels;
+
+            selectedStomachCondition = Stomach.Neutral;
+
+            SelectedStomachConditionText = GetStomachConditionText();
+        }
+
+        /// <summary>
+        /// The checks and navigation run only when ContinueCommand has set selectedProcess to
+        /// "SelectAlcohol". An early return from a failed check leaves the flag set, so a later
+        /// call runs the checks again.
+        /// </summary>
+        public async Task Continue()
+        {
+            await ProcessIsBusy(async () =>
+            {
+                if (selectedProcess == "SelectAlcohol")
+                {
+                    if (string.IsNullOrEmpty(StartTimeText) || !StartTime.HasValue || string.IsNullOrEmpty(EndTimeText) || !EndTime.HasValue)
+                    {
+                        ShowToast(LanguageKey.AlcoholCalculator_select_drinking_time_are_required);
+                        return;
+                    }
+
+                    // An end time equal to the current moment counts as the future and is
+                    // rejected.
+                    if (DateTime.Compare(EndTime.Value, DateTime.Now) >= 0)
+                    {
+                        ShowToast(LanguageKey.AlcoholCalculator_endtime_cannot_accept_date_in_the_future);
+                        return;
+                    }
+
+                    // Equal start and end times are rejected, so the window must have a positive
+                    // length.
+                    if (DateTime.Compare(StartTime.Value, EndTime.Value) >= 0)
+                    {
+                        ShowToast(LanguageKey.AlcoholCalculator_start_date_cannot_be_bigger_then_enddate);
+                        return;
+                    }
+
+                    // The anonymous object's property names (StartTime, EndTime,
+                    // selectedStomachCondition) become the JSON keys passed to
+                    // SelectAlcoholsViewModel.
+                    await NavigationService.Navigate<SelectAlcoholsViewModel, string>(JsonConvert.SerializeObject(new { StartTime, EndTime, selectedStomachCondition }));
+                }
+                selectedProcess = string.Empty;
+            });
+        }
+
+        /// <summary>
+        /// Shows an ad only after this view has appeared more than twice, and only once 2 minutes
+        /// have passed since the last interstitial. For example, an ad last shown at 12:00 UTC
+        /// allows the next from 12:02 UTC. When this returns true, ContinueCommand does not call
+        /// Continue itself.
+        /// </summary>
+        protected bool TryShowAd()
+        {
+            if (SettingsService.AfterDrinkCalculatorViewAppearedCount > 2)
+            {
+                // 1 kez reklam gösterildikten sonra tüm uygulamada 2 dakika da bir reklam gösterilsinki kullanıcı da bıkmasın
+                if (DateTime.Compare(SettingsService.LastInterstitialDisplayDate.AddMinutes(2), DateTime.UtcNow) <= 0)
+                {
+                    ShowAdEvent?.Invoke(null, EventArgs.Empty);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        string GetStomachConditionText()
+        {
+            // Any value other than Empty or Neutral shows the full-stomach text.
+            return GetTranslation(selectedStomachCondition == Stomach.Empty ? LanguageKey.settings_empty_stomach : selectedStomachCondition == Stomach.Neutral ? LanguageKey.settings_neutral_stomach : LanguageKey.settings_full_stomach);
+        }
+
+        #region [ EVENTHANDLERS ]
+        public EventHandler SelectStartTimeEvent { get; set; }
+        public EventHandler SelectEndTimeEvent { get; set; }
+
+        #endregion
+
+        #region [ COMMANDS ]
+        IMvxAsyncCommand _selectStartTimeCommand;
+        public IMvxAsyncCommand SelectStartTimeCommand => _selectStartTimeCommand ?? (_selectStartTimeCommand = new MvxAsyncCommand(async () =>
+        {
+            await ProcessIsBusy(() =>
+            {
+                SelectStartTimeEvent?.Invoke(null, EventArgs.Empty);
+            });
+        }));
+
+        IMvxAsyncCommand _selectEndTimeCommand;
+        public IMvxAsyncCommand SelectEndTimeCommand => _selectEndTimeCommand ?? (_selectEndTimeCommand = new MvxAsyncCommand(async () =>
+        {
+            await ProcessIsBusy(() =>
+            {
+                SelectEndTimeEvent?.Invoke(null, EventArgs.Empty);
+            });
+        }));
+
+        IMvxAsyncCommand _selectStomachConditionCommand;
+        public IMvxAsyncCommand SelectStomachConditionCommand => _selectStomachConditionCommand ?? (_selectStomachConditionCommand = new MvxAsyncCommand(async () =>
+        {
+            await ProcessIsBusy(() =>
+            {
+                popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.AlcoholCalculator_select_drinking_cickerTitle), stomachContitionsRadioModels,
+                           () =>
+                           {
+                               // This relies on one radio option being selected when the popup is
+                               // confirmed.
+                               selectedStomachCondition = (Stomach)stomachContitionsRadioModels.FirstOrDefault(x => x.IsSelected).Value;
+                               SelectedStomachConditionText = GetStomachConditionText();
+                           },
+                           () => { stomachContitionsRadioModels = _defaultStomachContitionsRadioModels; });
+            });
+        }));
+
+        IMvxAsyncCommand _continueCommand;
+        public IMvxAsyncCommand ContinueCommand => _continueCommand ?? (_continueCommand = new MvxAsyncCommand(async () =>
+        {
+            // Set before the ad check so that Continue knows which step to resume, whether it runs
+            // now or after the ad.
+            selectedProcess = "SelectAlcohol";
+            if (!TryShowAd())
+                await Continue();
+        }));
+
+        #endregion
+
+        #region [ FIELDS ]
+        string _startTimeText;
+        public string StartTimeText { get => _startTimeText; set => SetProperty(ref _startTimeText, value); }
+
+        string _endTimeText;
+        public string EndTimeText { get => _endTimeText; set => SetProperty(ref _endTimeText, value); }
+
+        public DateTime? StartTime { get; set; }
+        public DateTime? EndTime { get; set; }
+
+        string _selectedStomachConditionText;
+        public string SelectedStomachConditionText { get => _selectedStomachConditionText; set => SetProperty(ref _selectedStomachConditionText, value); }
+
+        #endregion
+    }
+}

@@ -1,0 +1,348 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Velbezo.Core.Interface;
+using Velbezo.Core.Model;
+using Velbezo.Data.Enums;
+using Microsoft.Extensions.Logging;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+
+namespace Velbezo.Core.ViewModel
+{
+	/// <summary>
+	/// Setup screen for sex, age, weight and height; each value is saved as it is entered, and the
+	/// continue step validates all three numeric values again before moving on.
+	/// </summary>
+	public class DataViewModel : BaseInitViewModel
+	{
+		readonly List<RadioModel> _defaultSex;
+
+		List<RadioModel> sex;
+		IMvxAsyncCommand _setSexCommand;
+		IMvxAsyncCommand _setAgeCommand;
+		IMvxAsyncCommand _setWeightCommand;
+		IMvxAsyncCommand _setHeightCommand;
+		IMvxAsyncCommand _continueCommand;
+
+		string _sexText;
+		string _age;
+		string _weightText;
+		string _weight;
+		string _height;
+		string _heightText;
+		public string _heightCm;
+		public string _heightFt;
+		public string _heightIn;
+
+		public DataViewModel(
+			ILoggerFactory logProvider,
+			IMvxNavigationService navigationService)
+			: base(logProvider, navigationService)
+		{
+			// Radio options are built once from the stored sex, so the initial selection mirrors
+			// SettingsService at construction time.
+			_defaultSex = new List<RadioModel> 
+			{ 
+				new RadioModel(GetTranslation(LanguageKey.man), (int)Sex.Man, SettingsService.Sex == Sex.Man),
+				new RadioModel(GetTranslation(LanguageKey.woman), (int)Sex.Woman, SettingsService.Sex == Sex.Woman)
+			};
+
+			sex = _defaultSex;
+		}
+		public override void ViewAppeared()
+		{
+			base.ViewAppeared();
+
+			// Stored numbers are shown only once setup has finished; on first run the fields stay
+			// empty so the user must type every value.
+			if (SettingsService.IsAppInitialized)
+			{
+				Age = SettingsService.Age.ToString();
+				HeightCm = SettingsService.HeightCm.ToString();
+				HeightFt = SettingsService.HeightFt.ToString();
+				HeightIn = SettingsService.HeightIn.ToString();
+				Weight = SettingsService.WeightUnit == Unit.Kilogram ? SettingsService.WeightKg.ToString() : SettingsService.WeightLb.ToString();
+				// In feet-and-inches mode the summary reads like 5' 11", built from the separate
+				// feet and inch strings.
+				Height = SettingsService.HeightUnit == Unit.Centimeter ? HeightCm : HeightFt;
+				if (SettingsService.HeightUnit == Unit.Inch)
+				{
+					Height = Height + "' " + HeightIn + "\"";
+				}
+			}
+
+			// Exactly one sex option is expected to be selected; with none selected FirstOrDefault
+			// yields null and this line throws.
+			SexText = _defaultSex.FirstOrDefault(x => x.IsSelected).Name;
+			WeightText = SettingsService.WeightUnit == Unit.Kilogram ? GetTranslation(LanguageKey.kg) : GetTranslation(LanguageKey.lb);
+			HeightText = SettingsService.HeightUnit == Unit.Centimeter ? GetTranslation(LanguageKey.cm) : GetTranslation(LanguageKey.ftIn);
+		}
+
+		bool SaveAge()
+		{
+			// A failed parse leaves age at 0, so empty or non-numeric input is rejected the same
+			// way as an explicit zero.
+			int.TryParse(Age, out int age);
+			if (age == 0)
+			{
+				ShowToast(LanguageKey.enterEverything);
+				return false;
+			}
+
+			SettingsService.Age = age;
+			return true;
+		}
+
+		/// <summary>
+		/// Stores the weight in both units, converting from the one the user typed, so later code
+		/// can read either without converting again.
+		/// </summary>
+		bool SaveWeight()
+		{
+			int weightKg, weightLb;
+
+			if (SettingsService.WeightUnit == Unit.Kilogram)
+			{
+				// Invariant culture keeps parsing the same whatever the device locale is.
+				int.TryParse(Weight, NumberStyles.Integer, CultureInfo.InvariantCulture, out weightKg);
+				weightLb = Common.ConvertKgToLb(weightKg);
+			}
+			else
+			{
+				int.TryParse(Weight, NumberStyles.Integer, CultureInfo.InvariantCulture, out weightLb);
+				weightKg = Common.ConvertLbToKg(weightLb);
+			}
+
+			// Checking both units also rejects tiny inputs whose converted value rounds down to 0.
+			if (weightKg == 0 || weightLb == 0)
+			{
+				return false;
+			}
+
+			SettingsService.WeightKg = weightKg;
+			SettingsService.WeightLb = weightLb;
+			return true;
+		}
+
+		/// <summary>
+		/// Stores height in centimetres and in feet plus inches. Only the fields for the current
+		/// unit are parsed; the others are derived from them.
+		/// </summary>
+		bool SaveHeight()
+		{
+			int heightCm, heightIn, heightFt;
+
+			if (SettingsService.HeightUnit == Unit.Centimeter)
+			{
+				int.TryParse(HeightCm, NumberStyles.Integer, CultureInfo.InvariantCulture, out heightCm);
+				var fF = Common.ConvertCmToFtIn(heightCm);
+				heightFt = fF.Key;
+				heightIn = fF.Value;
+			}
+			else
+			{
+				int.TryParse(HeightFt, NumberStyles.Integer, CultureInfo.InvariantCulture, out heightFt);
+				int.TryParse(HeightIn, NumberStyles.Integer, CultureInfo.InvariantCulture, out heightIn);
+				heightCm = Common.ConvertFtInToCm(heightFt, heightIn);
+			}
+
+			// Feet and inches are treated as one value, so 0 ft 8 in is accepted and only 0 ft 0
+			// in is rejected.
+			if (heightCm == 0 || (heightFt == 0 && heightIn == 0))
+			{
+				return false;
+			}
+			SettingsService.HeightCm = heightCm;
+			SettingsService.HeightFt = heightFt;
+			SettingsService.HeightIn = heightIn;
+			return true;
+		}
+
+		public IMvxAsyncCommand SetSexCommand
+		{
+			get
+			{
+				return _setSexCommand ?? (_setSexCommand = new MvxAsyncCommand(async () =>
+				{
+					await ProcessIsBusy(() =>
+					{
+						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.sex), sex, () =>
+						{
+							// On confirm the popup leaves the chosen item flagged in the shared
+							// list; the label is set from that item's value, not its name.
+							var newSex = sex.FirstOrDefault(x => x.IsSelected);
+							SexText = GetTranslation(newSex.Value == (int)Sex.Man ? LanguageKey.man : LanguageKey.woman);
+							SettingsService.Sex = (Sex)newSex.Value;
+						}, () =>
+						{
+							// On cancel the list is reset to the default instance.
+							sex = _defaultSex;
+						});
+					});
+				}));
+			}
+		}
+
+		public IMvxAsyncCommand SetAgeCommand
+		{
+			get
+			{
+				return _setAgeCommand ?? (_setAgeCommand = new MvxAsyncCommand(async () =>
+				{
+					await ProcessIsBusy(() =>
+					{
+						popupService.ShowInputPopup(GetTranslation(LanguageKey.age), GetTranslation(LanguageKey.years), GetTranslation(LanguageKey.enter), () =>
+						{
+							Age = popupService.InputText_1;
+							popupService.InputText_1 = string.Empty;
+							// The result is ignored here because a zero or invalid age is reported
+							// by SaveAge's toast and checked again on continue.
+							SaveAge();
+						}, InputType.Text, Age);
+					});
+				}));
+			}
+		}
+
+		public IMvxAsyncCommand SetWeightCommand
+		{
+			get
+			{
+				return _setWeightCommand ?? (_setWeightCommand = new MvxAsyncCommand(async () =>
+				{
+					await ProcessIsBusy(() =>
+					{
+						popupService.ShowInputPopup(GetTranslation(LanguageKey.weight), WeightText, GetTranslation(LanguageKey.enter), () =>
+						{
+							Weight = popupService.InputText_1;
+							popupService.InputText_1 = string.Empty;
+							// Failure is silent here; ContinueCommand repeats the check and shows
+							// the toast.
+							SaveWeight();
+						}, InputType.Text, Weight);
+					});
+				}));
+			}
+		}
+
+		public IMvxAsyncCommand SetHeightCommand
+		{
+			get
+			{
+				return _setHeightCommand ?? (_setHeightCommand = new MvxAsyncCommand(async () =>
+				{
+					await ProcessIsBusy(() =>
+					{
+						if (SettingsService.HeightUnit == Unit.Centimeter)
+						{
+							popupService.ShowInputPopup(GetTranslation(LanguageKey.height), GetTranslation(LanguageKey.cm), GetTranslation(LanguageKey.enter), () =>
+							{
+								Height = HeightCm = popupService.InputText_1;
+								popupService.InputText_1 = string.Empty;
+							}, InputType.Text, HeightCm);
+						}
+						else
+						{
+							popupService.ShowInputPopup2(GetTranslation(LanguageKey.height), GetTranslation(LanguageKey.ft), GetTranslation(LanguageKey.inch), GetTranslation(LanguageKey.enter), () =>
+							{
+								Height = HeightFt = popupService.InputText_1;
+								HeightIn = popupService.InputText_2;
+								Height = Height + "' " + HeightIn + "\"";
+
+								popupService.InputText_1 = popupService.InputText_2 = string.Empty;
+							}, InputType.Text, InputType.Text, HeightFt, HeightIn);
+						}
+						// This runs right after the popup is opened, not inside its confirm
+						// callback, so it may save the previous field values rather than the newly
+						// typed ones.
+						SaveHeight();
+					});
+				}));
+			}
+		}
+
+		public IMvxAsyncCommand ContinueCommand
+		{
+			get
+			{
+				return _continueCommand ?? (_continueCommand = new MvxAsyncCommand(async () =>
+				{
+					await ProcessIsBusy(async () =>
+					{
+						// Short-circuit order means a bad age stops the weight and height saves
+						// from running.
+						if (!SaveAge() || !SaveWeight() || !SaveHeight())
+						{
+							ShowToast(LanguageKey.enterEverything);
+							return;
+						}
+						else if (SettingsService.IsAppInitialized)
+						{
+							await NavigationService.Close(this);
+						}
+						else
+						{
+							await NavigationService.Navigate<LimitViewModel>();
+						}
+					});
+				}));
+			}
+		}
+
+		public string SexText
+		{
+			get => _sexText;
+			set => SetProperty(ref _sexText, value);
+		}
+		public string Age
+		{
+			get => _age;
+			set => SetProperty(ref _age, value);
+		}
+		public string WeightText
+		{
+			get => _weightText;
+			set => SetProperty(ref _weightText, value);
+		}
+		public string Weight
+		{
+			get => _weight;
+			set => SetProperty(ref _weight, value);
+		}
+		public string Height
+		{
+			get => _height;
+			set => SetProperty(ref _height, value);
+		}
+		public string HeightText
+		{
+			get => _heightText;
+			set => SetProperty(ref _heightText, value);
+		}
+		public string HeightCm
+		{
+			get => _heightCm;
+			set => SetProperty(ref _heightCm, value);
+		}
+		public string HeightFt
+		{
+			get => _heightFt;
+			set => SetProperty(ref _heightFt, value);
+		}
+		public string HeightIn
+		{
+			get => _heightIn;
+			set => SetProperty(ref _heightIn, value);
+		}
+
+		/// <summary>
+		/// The continue button appears only during first-run setup.
+		/// </summary>
+		public bool IsContinueButtonVisible
+		{
+			get => !SettingsService.IsAppInitialized;
+		}
+	}
+}
