@@ -35,11 +35,11 @@ namespace Velbezo.Core
             Mvx.IoCProvider.RegisterSingleton<IMvxTextProvider>(new
                 MyResxTextProvider(AppResources.ResourceManager, culture));
 
-            // The repositories share the database service's single connection, so they must be
-            // registered after that service resolves.
+            // The repositories get an async connection over the database service's file, so they
+            // must be registered after that service resolves.
             var databaseService = Mvx.IoCProvider.Resolve<IDatabaseService>();
-            Mvx.IoCProvider.RegisterSingleton<IAlcoholTypeRepository>(new AlcoholTypeRepository(databaseService.Connection));
-            Mvx.IoCProvider.RegisterSingleton<IAlcoholRepository>(new AlcoholRepository(databaseService.Connection));
+            Mvx.IoCProvider.RegisterSingleton<IAlcoholTypeRepository>(new AlcoholTypeRepository(new SQLite.SQLiteAsyncConnection(databaseService.Connection.DatabasePath)));
+            Mvx.IoCProvider.RegisterSingleton<IAlcoholRepository>(new AlcoholRepository(new SQLite.SQLiteAsyncConnection(databaseService.Connection.DatabasePath)));
 
             // Tables are created last, after the repositories are registered; the seed runs on
             // every start but inserts only into an empty table.

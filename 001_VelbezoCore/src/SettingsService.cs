@@ -1,8 +1,10 @@
+using Velbezo.Core.Model;
 using Velbezo.Data.Enums;
 using Newtonsoft.Json;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using System;
+using System.Collections.Generic;
 
 namespace Velbezo.Core
 {
@@ -228,7 +230,7 @@ namespace Velbezo.Core
             {
                 // The default is the numeric value as text, for example "0"; Newtonsoft reads a
                 // JSON number into the enum.
-                return JsonConvert.DeserializeObject<Unit>(AppSettings.GetValueOrDefault(HEIGHT_UNIT, ((int)Unit.CM).ToString()));
+                return JsonConvert.DeserializeObject<Unit>(AppSettings.GetValueOrDefault(HEIGHT_UNIT, ((int)Unit.Cm).ToString()));
             }
             set
             {
@@ -246,7 +248,7 @@ namespace Velbezo.Core
         {
             get
             {
-                return JsonConvert.DeserializeObject<Unit>(AppSettings.GetValueOrDefault(WEIGHT_UNIT, ((int)Unit.KG).ToString()));
+                return JsonConvert.DeserializeObject<Unit>(AppSettings.GetValueOrDefault(WEIGHT_UNIT, ((int)Unit.Kg).ToString()));
             }
             set
             {
@@ -264,7 +266,7 @@ namespace Velbezo.Core
         {
             get
             {
-                return JsonConvert.DeserializeObject<AlcoholUnit>(AppSettings.GetValueOrDefault(ALCOHOL_UNIT, ((int)AlcoholUnit.ML).ToString()));
+                return JsonConvert.DeserializeObject<AlcoholUnit>(AppSettings.GetValueOrDefault(ALCOHOL_UNIT, ((int)AlcoholUnit.Metric).ToString()));
             }
             set
             {
@@ -387,6 +389,27 @@ namespace Velbezo.Core
             set
             {
                 AppSettings.AddOrUpdateValue(RESULTS, value);
+            }
+        }
+
+        #endregion
+
+        #region HistoricalAlcohols
+
+        private static readonly string HISTORICAL_ALCOHOLS = "e3b8045f-574a-4d26-ba35-74c94f17549d";
+
+        /// <summary>
+        /// Stored as JSON text; nothing stored gives an empty list.
+        /// </summary>
+        public static List<AlcoholModel> HistoricalAlcohols
+        {
+            get
+            {
+                return JsonConvert.DeserializeObject<List<AlcoholModel>>(AppSettings.GetValueOrDefault(HISTORICAL_ALCOHOLS, "[]"));
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(HISTORICAL_ALCOHOLS, JsonConvert.SerializeObject(value));
             }
         }
 

@@ -1,11 +1,5 @@
-namespace Velbezo.Data
+namespace Velbezo.Data.Enums
 {
-	public class Enums
-	{
-		public Enums()
-		{
-		}
-
 		/// <summary>
 		/// Member names and declared order set the underlying int values, so reordering changes
 		/// what stored or compared values mean.
@@ -193,5 +187,4 @@ namespace Velbezo.Data
 			WatchRewardedAdToRemoveAdsFor10min,
 			Ok
 		}
-	}
 }

@@ -1,4 +1,3 @@
-using Velbezo.Core.Helper;
 using Velbezo.Data.Entity;
 using Velbezo.Data.Enums;
 using MvvmCross;
@@ -26,7 +25,7 @@ namespace Velbezo.Core.Model
         private IMvxCommand _subCommand;
         public IMvxCommand SubCommand => _subCommand ?? (_subCommand = new MvxCommand(() =>
         {
-            _messenger.Publish(new AfterDrinkAlcoholMessage(this, this, MessageAction.Minus));
+            _messenger.Publish(new AfterDrinkAlcoholMessage(this, this, MessageAction.Sub));
         }));
 
         private IMvxCommand _deleteCommand;
@@ -38,7 +37,7 @@ namespace Velbezo.Core.Model
         private IMvxCommand _editAmountCommand;
         public IMvxCommand EditAmountCommand => _editAmountCommand ?? (_editAmountCommand = new MvxCommand(() =>
         {
-            _messenger.Publish(new AfterDrinkAlcoholMessage(this, this, MessageAction.ChangeAmount));
+            _messenger.Publish(new AfterDrinkAlcoholMessage(this, this, MessageAction.EditAmount));
         }));
 
         public Guid AlcoholId { get; set; }

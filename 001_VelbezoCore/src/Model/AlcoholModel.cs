@@ -76,29 +76,29 @@ namespace Velbezo.Core.Model
         /// </summary>
         protected int GetDefaultAmount(AlcoholType alcoholType)
         {
-            if (SettingsService.AlcoholUnit == AlcoholUnit.OzUS)
+            if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs)
             {
                 if (alcoholType == AlcoholType.Beer) return 414;
                 else if (alcoholType == AlcoholType.Wine) return 60;
-                else if (alcoholType == AlcoholType.Spirit) return 148;
+                else if (alcoholType == AlcoholType.StrongAlcohol) return 148;
             }
-            else if (SettingsService.AlcoholUnit == AlcoholUnit.OzUK)
+            else if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk)
             {
                 if (alcoholType == AlcoholType.Beer) return 398;
                 else if (alcoholType == AlcoholType.Wine) return 57;
-                else if (alcoholType == AlcoholType.Spirit) return 142;
+                else if (alcoholType == AlcoholType.StrongAlcohol) return 142;
             }
-            else if (SettingsService.AlcoholUnit == AlcoholUnit.Cl)
+            else if (SettingsService.AlcoholUnit == AlcoholUnit.Centiliter)
             {
                 if (alcoholType == AlcoholType.Beer) return 410;
                 else if (alcoholType == AlcoholType.Wine) return 30;
-                else if (alcoholType == AlcoholType.Spirit) return 130;
+                else if (alcoholType == AlcoholType.StrongAlcohol) return 130;
             }
             else
             {
                 if (alcoholType == AlcoholType.Beer) return 500;
                 else if (alcoholType == AlcoholType.Wine) return 30;
-                else if (alcoholType == AlcoholType.Spirit) return 200;
+                else if (alcoholType == AlcoholType.StrongAlcohol) return 200;
             }
 
             // Reached only for a type that is not Beer, Wine or Spirit.
@@ -111,23 +111,23 @@ namespace Velbezo.Core.Model
         /// </summary>
         protected string GetDefaultAmountText(AlcoholType alcoholType)
         {
-            if (SettingsService.AlcoholUnit == AlcoholUnit.OzUS || SettingsService.AlcoholUnit == AlcoholUnit.OzUK)
+            if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs || SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk)
             {
                 if (alcoholType == AlcoholType.Beer) return "14.0 oz";
                 else if (alcoholType == AlcoholType.Wine) return "2 oz";
-                else if (alcoholType == AlcoholType.Spirit) return "5 oz";
+                else if (alcoholType == AlcoholType.StrongAlcohol) return "5 oz";
             }
-            else if (SettingsService.AlcoholUnit == AlcoholUnit.Cl)
+            else if (SettingsService.AlcoholUnit == AlcoholUnit.Centiliter)
             {
                 if (alcoholType == AlcoholType.Beer) return "41 cl";
                 else if (alcoholType == AlcoholType.Wine) return "3 cl";
-                else if (alcoholType == AlcoholType.Spirit) return "13 cl";
+                else if (alcoholType == AlcoholType.StrongAlcohol) return "13 cl";
             }
             else
             {
                 if (alcoholType == AlcoholType.Beer) return "500 ml";
                 else if (alcoholType == AlcoholType.Wine) return "30 ml";
-                else if (alcoholType == AlcoholType.Spirit) return "200 ml";
+                else if (alcoholType == AlcoholType.StrongAlcohol) return "200 ml";
             }
 
             // Unknown types give an empty text, matching the 0 returned by GetDefaultAmount.

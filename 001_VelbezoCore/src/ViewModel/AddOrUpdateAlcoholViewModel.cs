@@ -89,11 +89,11 @@ namespace Velbezo.Core.ViewModel
             switch (alcoholType)
             {
                 case AlcoholType.Beer:
-                    return GetTranslation(LanguageKey.AlcoholType_Beer);
+                    return GetTranslation(LanguageKey.Beer);
                 case AlcoholType.Wine:
-                    return GetTranslation(LanguageKey.AlcoholType_Wine);
-                case AlcoholType.Spirits:
-                    return GetTranslation(LanguageKey.AlcoholType_Spirits);
+                    return GetTranslation(LanguageKey.Wine);
+                case AlcoholType.StrongAlcohol:
+                    return GetTranslation(LanguageKey.StrongAlcohols);
                 default:
                     // Any type without a translation shows a dash instead of a name.
                     return "-";
@@ -111,9 +111,9 @@ namespace Velbezo.Core.ViewModel
                 {
                     await ProcessIsBusy(() =>
                     {
-                        popupService.ShowInputPopup(GetTranslation(LanguageKey.AddAlcohol_Name),
-                            GetTranslation(LanguageKey.Popup_Ok),
-                            GetTranslation(LanguageKey.Popup_Cancel),
+                        popupService.ShowInputPopup(GetTranslation(LanguageKey.AlcoholName),
+                            GetTranslation(LanguageKey.InputTheAlcoholName),
+                            GetTranslation(LanguageKey.Save),
                             () =>
                             {
                                 // A blank or whitespace-only name is rejected and the previous
@@ -121,7 +121,7 @@ namespace Velbezo.Core.ViewModel
                                 var text = popupService.InputText_1.Trim();
                                 if (string.IsNullOrEmpty(text))
                                 {
-                                    ShowToast(LanguageKey.Toast_NotAllFieldsFilled);
+                                    ShowToast(LanguageKey.FillInAllFields);
                                     return;
                                 }
 
@@ -142,9 +142,9 @@ namespace Velbezo.Core.ViewModel
                 {
                     await ProcessIsBusy(() =>
                     {
-                        popupService.ShowInputPopup(GetTranslation(LanguageKey.AddAlcohol_Content),
-                            GetTranslation(LanguageKey.Popup_Ok),
-                            GetTranslation(LanguageKey.Popup_Cancel),
+                        popupService.ShowInputPopup(GetTranslation(LanguageKey.AlcoholContent),
+                            GetTranslation(LanguageKey.InputTheAlcoholContent),
+                            GetTranslation(LanguageKey.Save),
                             () =>
                             {
                                 // A failed parse leaves 0, which passes the limit check.
@@ -154,7 +154,7 @@ namespace Velbezo.Core.ViewModel
 
                                 if (parsedInputText > 100)
                                 {
-                                    ShowToast(GetTranslation(LanguageKey.AddAlcohol_ContentMustNotExceed) + " 100%");
+                                    ShowToast(GetTranslation(LanguageKey.TheMaximumAlcoholContentIs) + " 100%");
                                     return;
                                 }
 
@@ -162,7 +162,7 @@ namespace Velbezo.Core.ViewModel
                                 // unparseable text can reach ContinueCommand.
                                 AlcoholContentText = popupService.InputText_1.Trim().ToDoubleString() + " %";
                                 popupService.InputText_1 = string.Empty;
-                            }, InputType.Numeric, AlcoholContentText.Replace("%", string.Empty).Trim());
+                            }, InputType.Decimal, AlcoholContentText.Replace("%", string.Empty).Trim());
                     });
                 }));
             }
@@ -183,13 +183,13 @@ namespace Velbezo.Core.ViewModel
                         // same toast.
                         if (string.IsNullOrEmpty(NewAlcoholNameText))
                         {
-                            ShowToast(LanguageKey.Toast_NotAllFieldsFilled);
+                            ShowToast(LanguageKey.FillInAllFields);
                             return;
                         }
 
                         if (string.IsNullOrEmpty(content))
                         {
-                            ShowToast(LanguageKey.Toast_NotAllFieldsFilled);
+                            ShowToast(LanguageKey.FillInAllFields);
                             return;
                         }
 
@@ -198,7 +198,7 @@ namespace Velbezo.Core.ViewModel
                         // passes here parses to the same number.
                         if (double.Parse(content, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture) > 100)
                         {
-                            ShowToast(LanguageKey.AddAlcohol_ContentMustNotExceed);
+                            ShowToast(LanguageKey.TheMaximumAlcoholContentIs);
                             return;
                         }
 
@@ -218,7 +218,7 @@ namespace Velbezo.Core.ViewModel
                                 // open so the user can retry.
                                 if (!await _alcoholRepository.Add(alcohol))
                                 {
-                                    ShowToast(GetTranslation(LanguageKey.Toast_SomethingWentWrong));
+                                    ShowToast(GetTranslation(LanguageKey.Error));
                                     return;
                                 }
 
@@ -240,7 +240,7 @@ namespace Velbezo.Core.ViewModel
 
                                 if (!await _alcoholRepository.Update(alcohol))
                                 {
-                                    ShowToast(GetTranslation(LanguageKey.Toast_SomethingWentWrong));
+                                    ShowToast(GetTranslation(LanguageKey.Error));
                                     return;
                                 }
 
@@ -272,7 +272,7 @@ namespace Velbezo.Core.ViewModel
                         // then. In add mode it is Guid.Empty.
                         if (!await _alcoholRepository.Delete(alcoholId))
                         {
-                            ShowToast(GetTranslation(LanguageKey.Toast_SomethingWentWrong));
+                            ShowToast(GetTranslation(LanguageKey.Error));
                             return;
                         }
 

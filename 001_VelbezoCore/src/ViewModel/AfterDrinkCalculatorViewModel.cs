@@ -28,14 +28,14 @@ namespace Velbezo.Core.ViewModel
             // agree with the initial selectedStomachCondition.
             _defaultStomachContitionsRadioModels = new List<RadioModel>
             {
-                new RadioModel(GetTranslation(LanguageKey.settings_empty_stomach),0,false),
-                new RadioModel(GetTranslation(LanguageKey.settings_neutral_stomach),1,true),
-                new RadioModel(GetTranslation(LanguageKey.settings_full_stomach),2,false)
+                new RadioModel(GetTranslation(LanguageKey.Empty),0,false),
+                new RadioModel(GetTranslation(LanguageKey.HalfFull),1,true),
+                new RadioModel(GetTranslation(LanguageKey.Full),2,false)
             };
 
             stomachContitionsRadioModels = _defaultStomachContitionsRadioModels;
 
-            selectedStomachCondition = Stomach.Neutral;
+            selectedStomachCondition = Stomach.HalfFull;
 
             SelectedStomachConditionText = GetStomachConditionText();
         }
@@ -53,7 +53,7 @@ namespace Velbezo.Core.ViewModel
                 {
                     if (string.IsNullOrEmpty(StartTimeText) || !StartTime.HasValue || string.IsNullOrEmpty(EndTimeText) || !EndTime.HasValue)
                     {
-                        ShowToast(LanguageKey.AlcoholCalculator_select_drinking_time_are_required);
+                        ShowToast(LanguageKey.FillInAllFields);
                         return;
                     }
 
@@ -61,7 +61,7 @@ namespace Velbezo.Core.ViewModel
                     // rejected.
                     if (DateTime.Compare(EndTime.Value, DateTime.Now) >= 0)
                     {
-                        ShowToast(LanguageKey.AlcoholCalculator_endtime_cannot_accept_date_in_the_future);
+                        ShowToast(LanguageKey.IncorrectDataEntered);
                         return;
                     }
 
@@ -69,7 +69,7 @@ namespace Velbezo.Core.ViewModel
                     // length.
                     if (DateTime.Compare(StartTime.Value, EndTime.Value) >= 0)
                     {
-                        ShowToast(LanguageKey.AlcoholCalculator_start_date_cannot_be_bigger_then_enddate);
+                        ShowToast(LanguageKey.StartTimeMustBeOlderThanEndTime);
                         return;
                     }
 
@@ -105,7 +105,7 @@ namespace Velbezo.Core.ViewModel
         string GetStomachConditionText()
         {
             // Any value other than Empty or Neutral shows the full-stomach text.
-            return GetTranslation(selectedStomachCondition == Stomach.Empty ? LanguageKey.settings_empty_stomach : selectedStomachCondition == Stomach.Neutral ? LanguageKey.settings_neutral_stomach : LanguageKey.settings_full_stomach);
+            return GetTranslation(selectedStomachCondition == Stomach.Empty ? LanguageKey.Empty : selectedStomachCondition == Stomach.HalfFull ? LanguageKey.HalfFull : LanguageKey.Full);
         }
 
         #region [ EVENTHANDLERS ]
@@ -138,7 +138,7 @@ namespace Velbezo.Core.ViewModel
         {
             await ProcessIsBusy(() =>
             {
-                popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.AlcoholCalculator_select_drinking_cickerTitle), stomachContitionsRadioModels,
+                popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.StomachCondition), stomachContitionsRadioModels,
                            () =>
                            {
                                // This relies on one radio option being selected when the popup is

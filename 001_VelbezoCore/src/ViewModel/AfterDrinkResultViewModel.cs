@@ -49,7 +49,7 @@ namespace Velbezo.Core.ViewModel
                 var dTNow = new TimeSpan(DateTime.Now.Ticks);
                 var diff = end - dTNow;
 
-                InfoText = $"{GetTranslation(LanguageKey.AlcoholCalculator_you_will_be_sober_after)} {(int)diff.TotalHours} h {diff.Minutes:00} min.";
+                InfoText = $"{GetTranslation(LanguageKey.TimeToFullSobriety)} {(int)diff.TotalHours} h {diff.Minutes:00} min.";
             }
 
 

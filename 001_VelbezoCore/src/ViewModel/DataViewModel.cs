@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Velbezo.Core.Interface;
 using Velbezo.Core.Model;
 using Velbezo.Data.Enums;
 using Microsoft.Extensions.Logging;
@@ -45,8 +44,8 @@ namespace Velbezo.Core.ViewModel
 			// SettingsService at construction time.
 			_defaultSex = new List<RadioModel> 
 			{ 
-				new RadioModel(GetTranslation(LanguageKey.man), (int)Sex.Man, SettingsService.Sex == Sex.Man),
-				new RadioModel(GetTranslation(LanguageKey.woman), (int)Sex.Woman, SettingsService.Sex == Sex.Woman)
+				new RadioModel(GetTranslation(LanguageKey.Male), (int)Sex.Male, SettingsService.Sex == Sex.Male),
+				new RadioModel(GetTranslation(LanguageKey.Female), (int)Sex.Female, SettingsService.Sex == Sex.Female)
 			};
 
 			sex = _defaultSex;
@@ -63,11 +62,11 @@ namespace Velbezo.Core.ViewModel
 				HeightCm = SettingsService.HeightCm.ToString();
 				HeightFt = SettingsService.HeightFt.ToString();
 				HeightIn = SettingsService.HeightIn.ToString();
-				Weight = SettingsService.WeightUnit == Unit.Kilogram ? SettingsService.WeightKg.ToString() : SettingsService.WeightLb.ToString();
+				Weight = SettingsService.WeightUnit == Unit.Kg ? SettingsService.WeightKg.ToString() : SettingsService.WeightLb.ToString();
 				// In feet-and-inches mode the summary reads like 5' 11", built from the separate
 				// feet and inch strings.
-				Height = SettingsService.HeightUnit == Unit.Centimeter ? HeightCm : HeightFt;
-				if (SettingsService.HeightUnit == Unit.Inch)
+				Height = SettingsService.HeightUnit == Unit.Cm ? HeightCm : HeightFt;
+				if (SettingsService.HeightUnit == Unit.FtIn)
 				{
 					Height = Height + "' " + HeightIn + "\"";
 				}
@@ -76,8 +75,8 @@ namespace Velbezo.Core.ViewModel
 			// Exactly one sex option is expected to be selected; with none selected FirstOrDefault
 			// yields null and this line throws.
 			SexText = _defaultSex.FirstOrDefault(x => x.IsSelected).Name;
-			WeightText = SettingsService.WeightUnit == Unit.Kilogram ? GetTranslation(LanguageKey.kg) : GetTranslation(LanguageKey.lb);
-			HeightText = SettingsService.HeightUnit == Unit.Centimeter ? GetTranslation(LanguageKey.cm) : GetTranslation(LanguageKey.ftIn);
+			WeightText = SettingsService.WeightUnit == Unit.Kg ? GetTranslation(LanguageKey.WeightKg) : GetTranslation(LanguageKey.WeightLb);
+			HeightText = SettingsService.HeightUnit == Unit.Cm ? GetTranslation(LanguageKey.HeightCm) : GetTranslation(LanguageKey.HeightFtIn);
 		}
 
 		bool SaveAge()
@@ -87,7 +86,7 @@ namespace Velbezo.Core.ViewModel
 			int.TryParse(Age, out int age);
 			if (age == 0)
 			{
-				ShowToast(LanguageKey.enterEverything);
+				ShowToast(LanguageKey.FillInAllFields);
 				return false;
 			}
 
@@ -103,7 +102,7 @@ namespace Velbezo.Core.ViewModel
 		{
 			int weightKg, weightLb;
 
-			if (SettingsService.WeightUnit == Unit.Kilogram)
+			if (SettingsService.WeightUnit == Unit.Kg)
 			{
 				// Invariant culture keeps parsing the same whatever the device locale is.
 				int.TryParse(Weight, NumberStyles.Integer, CultureInfo.InvariantCulture, out weightKg);
@@ -134,7 +133,7 @@ namespace Velbezo.Core.ViewModel
 		{
 			int heightCm, heightIn, heightFt;
 
-			if (SettingsService.HeightUnit == Unit.Centimeter)
+			if (SettingsService.HeightUnit == Unit.Cm)
 			{
 				int.TryParse(HeightCm, NumberStyles.Integer, CultureInfo.InvariantCulture, out heightCm);
 				var fF = Common.ConvertCmToFtIn(heightCm);
@@ -168,12 +167,12 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.sex), sex, () =>
+						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.Sex), sex, () =>
 						{
 							// On confirm the popup leaves the chosen item flagged in the shared
 							// list; the label is set from that item's value, not its name.
 							var newSex = sex.FirstOrDefault(x => x.IsSelected);
-							SexText = GetTranslation(newSex.Value == (int)Sex.Man ? LanguageKey.man : LanguageKey.woman);
+							SexText = GetTranslation(newSex.Value == (int)Sex.Male ? LanguageKey.Male : LanguageKey.Female);
 							SettingsService.Sex = (Sex)newSex.Value;
 						}, () =>
 						{
@@ -193,7 +192,7 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						popupService.ShowInputPopup(GetTranslation(LanguageKey.age), GetTranslation(LanguageKey.years), GetTranslation(LanguageKey.enter), () =>
+						popupService.ShowInputPopup(GetTranslation(LanguageKey.Age), GetTranslation(LanguageKey.InputTheAge), GetTranslation(LanguageKey.Save), () =>
 						{
 							Age = popupService.InputText_1;
 							popupService.InputText_1 = string.Empty;
@@ -214,7 +213,7 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						popupService.ShowInputPopup(GetTranslation(LanguageKey.weight), WeightText, GetTranslation(LanguageKey.enter), () =>
+						popupService.ShowInputPopup(GetTranslation(LanguageKey.InputTheWeight), WeightText, GetTranslation(LanguageKey.Save), () =>
 						{
 							Weight = popupService.InputText_1;
 							popupService.InputText_1 = string.Empty;
@@ -235,9 +234,9 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						if (SettingsService.HeightUnit == Unit.Centimeter)
+						if (SettingsService.HeightUnit == Unit.Cm)
 						{
-							popupService.ShowInputPopup(GetTranslation(LanguageKey.height), GetTranslation(LanguageKey.cm), GetTranslation(LanguageKey.enter), () =>
+							popupService.ShowInputPopup(GetTranslation(LanguageKey.InputTheHeight), GetTranslation(LanguageKey.HeightCm), GetTranslation(LanguageKey.Save), () =>
 							{
 								Height = HeightCm = popupService.InputText_1;
 								popupService.InputText_1 = string.Empty;
@@ -245,7 +244,7 @@ namespace Velbezo.Core.ViewModel
 						}
 						else
 						{
-							popupService.ShowInputPopup2(GetTranslation(LanguageKey.height), GetTranslation(LanguageKey.ft), GetTranslation(LanguageKey.inch), GetTranslation(LanguageKey.enter), () =>
+							popupService.ShowInputPopup2(GetTranslation(LanguageKey.InputTheHeight), GetTranslation(LanguageKey.HeightFt), GetTranslation(LanguageKey.HeightIn), GetTranslation(LanguageKey.Save), () =>
 							{
 								Height = HeightFt = popupService.InputText_1;
 								HeightIn = popupService.InputText_2;
@@ -275,7 +274,7 @@ namespace Velbezo.Core.ViewModel
 						// from running.
 						if (!SaveAge() || !SaveWeight() || !SaveHeight())
 						{
-							ShowToast(LanguageKey.enterEverything);
+							ShowToast(LanguageKey.FillInAllFields);
 							return;
 						}
 						else if (SettingsService.IsAppInitialized)

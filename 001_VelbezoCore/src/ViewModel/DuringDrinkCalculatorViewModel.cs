@@ -69,7 +69,7 @@ namespace Velbezo.Core.ViewModel
             // without that, they would keep running after the view is gone.
             this.calculateMessageToken = messenger.Subscribe<CalculateMessage>(message =>
             {
-                if (message.MessageAction == MessageAction.Create)
+                if (message.MessageAction == MessageAction.Add)
                 {
                     // SelectedAlcohols must already exist here. It is set from saved data or in
                     // ViewAppearing.
@@ -77,7 +77,7 @@ namespace Velbezo.Core.ViewModel
 
                     this.BeerCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Beer).ToString();
                     this.WineCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Wine).ToString();
-                    this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Spirit).ToString();
+                    this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.StrongAlcohol).ToString();
 
                     this.IsCalculated = true;
 
@@ -107,7 +107,7 @@ namespace Velbezo.Core.ViewModel
 
                     this.BeerCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Beer).ToString();
                     this.WineCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Wine).ToString();
-                    this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Spirit).ToString();
+                    this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.StrongAlcohol).ToString();
 
                     this.Calculate();
 
@@ -128,7 +128,7 @@ namespace Velbezo.Core.ViewModel
 
                 this.BeerCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Beer).ToString();
                 this.WineCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Wine).ToString();
-                this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Spirit).ToString();
+                this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.StrongAlcohol).ToString();
 
                 this.Calculate();
 
@@ -160,7 +160,7 @@ namespace Velbezo.Core.ViewModel
 
                     this.BeerCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Beer).ToString();
                     this.WineCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Wine).ToString();
-                    this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.Spirit).ToString();
+                    this.StrongCount = this.SelectedAlcohols.Count(x => x.AlcoholType == AlcoholType.StrongAlcohol).ToString();
 
                     this.Calculate();
                     this.IsCalculated = true;
@@ -204,9 +204,9 @@ namespace Velbezo.Core.ViewModel
             // Ads show only after the screen has appeared more than twice, and at least two
             // minutes after the last interstitial. A true result means the ad is shown and
             // Continue is not called here.
-            if (this.SettingsService.DuringDrinkCalculatorViewAppearedCount > 2)
+            if (SettingsService.DuringDrinkCalculatorViewAppearedCount > 2)
             {
-                var time = this.SettingsService.LastInterstitialDisplayDate.AddMinutes(2);
+                var time = SettingsService.LastInterstitialDisplayDate.AddMinutes(2);
 
 
                 int result = (time.CompareTo(DateTime.UtcNow));
@@ -345,8 +345,8 @@ namespace Velbezo.Core.ViewModel
 
                 // Saving both lists lets ViewCreated restore this state on the next launch.
                 // ClearData stores empty strings instead.
-                this.SettingsService.Results = JsonConvert.SerializeObject(this.Results);
-                this.SettingsService.SelectedAlcohols = JsonConvert.SerializeObject(this.SelectedAlcohols);
+                SettingsService.Results = JsonConvert.SerializeObject(this.Results);
+                SettingsService.SelectedAlcohols = JsonConvert.SerializeObject(this.SelectedAlcohols);
             }
             catch (Exception ex)
             {
@@ -358,7 +358,7 @@ namespace Velbezo.Core.ViewModel
         {
             // Any sex other than Male uses the formula without age; the Male formula lowers body
             // water with age.
-            if (this.SettingsService.Sex != Sex.Male)
+            if (SettingsService.Sex != Sex.Male)
                 return -2.097 + 0.1069 * this.height + 0.2466 * this.weight;
             else
                 return 2.447 - 0.09156 * this.age + 0.1074 * this.height + 0.3362 * this.weight;
@@ -377,8 +377,8 @@ namespace Velbezo.Core.ViewModel
             this.SoberTime = "-";
 
             var data = string.Empty;
-            this.SettingsService.SelectedAlcohols = data;
-            this.SettingsService.Results = data;
+            SettingsService.SelectedAlcohols = data;
+            SettingsService.Results = data;
 
             this.RefreshChartEvent?.Invoke(null, EventArgs.Empty);
         }
@@ -439,7 +439,7 @@ namespace Velbezo.Core.ViewModel
 
                     if (!this.Results.Any())
                     {
-                        this.ShowToast(LanguageKey.NoDataCalculated, false);
+                        this.ShowToast(LanguageKey.AddAtLeastOneAlcohol, false);
                         return;
                     }
 

@@ -72,13 +72,13 @@ namespace Velbezo.Core.ViewModel
 						if (!SettingsService.IsAppInitialized)
 						{
 							HideKeyboardEvent?.Invoke(this, EventArgs.Empty);
-							popupService.ShowPopup(GetTranslation(LanguageKey.choose), countryLimit.Name, GetTranslation(LanguageKey.enter), async () =>
+							popupService.ShowPopup(GetTranslation(LanguageKey.SelectedCountry), countryLimit.Name, GetTranslation(LanguageKey.Continue), async () =>
 							{
 								SettingsService.SelectedLimit = countryLimit.Limit;
 								SettingsService.SelectedCountryId = countryLimit.Id;
 								SettingsService.IsAppInitialized = true;
 								await NavigationService.Navigate<MainViewModel>();
-							}, GetTranslation(LanguageKey.cancel), () =>
+							}, GetTranslation(LanguageKey.Cancel), () =>
 							 {
 							 }, true);
 						}

@@ -25,7 +25,7 @@ namespace Velbezo.Core.ViewModel
         /// Static, so the chosen type filter outlives this view model and is restored the next time
         /// the screen opens; starts with all three types selected.
         /// </summary>
-        private static List<AlcoholType> selectedAlcoholTypes = new List<AlcoholType> { AlcoholType.Beer, AlcoholType.Wine, AlcoholType.Spirit };
+        private static List<AlcoholType> selectedAlcoholTypes = new List<AlcoholType> { AlcoholType.Beer, AlcoholType.Wine, AlcoholType.StrongAlcohol };
 
         private MvxObservableCollection<CustomAlcoholModel> _alcohols;
 
@@ -104,7 +104,7 @@ namespace Velbezo.Core.ViewModel
                     }
                     else
                     {
-                        ShowToast(GetTranslation(LanguageKey.ItemInUse));
+                        ShowToast(GetTranslation(LanguageKey.Error));
                     }
                 }
             });
@@ -171,7 +171,7 @@ namespace Velbezo.Core.ViewModel
         {
             try
             {
-                popupService.ShowCheckBoxPopup(GetTranslation(LanguageKey.SelectTypes), filters, new Action(() =>
+                popupService.ShowCheckBoxPopup(GetTranslation(LanguageKey.Filter), filters, new Action(() =>
                 {
                     // Confirming stores the checked types. If nothing is checked, the list becomes
                     // empty.
@@ -223,9 +223,9 @@ namespace Velbezo.Core.ViewModel
         {
             return new List<CheckBoxModel>()
             {
-                new CheckBoxModel(GetTranslation(LanguageKey.Beers), (int)AlcoholType.Beer, selectedAlcoholTypes.Contains(AlcoholType.Beer)),
-                new CheckBoxModel(GetTranslation(LanguageKey.Spirits), (int)AlcoholType.Spirit, selectedAlcoholTypes.Contains(AlcoholType.Spirit)),
-                new CheckBoxModel(GetTranslation(LanguageKey.Wines), (int)AlcoholType.Wine, selectedAlcoholTypes.Contains(AlcoholType.Wine))
+                new CheckBoxModel(GetTranslation(LanguageKey.Beer), (int)AlcoholType.Beer, selectedAlcoholTypes.Contains(AlcoholType.Beer)),
+                new CheckBoxModel(GetTranslation(LanguageKey.StrongAlcohols), (int)AlcoholType.StrongAlcohol, selectedAlcoholTypes.Contains(AlcoholType.StrongAlcohol)),
+                new CheckBoxModel(GetTranslation(LanguageKey.Wine), (int)AlcoholType.Wine, selectedAlcoholTypes.Contains(AlcoholType.Wine))
             };
         }
     }

@@ -22,7 +22,7 @@ namespace Velbezo.Core.ViewModel
                 // screen.
                 if (!IsAppRuleConfirmed || !IsPrivacyPolicyConfirmed)
                 {
-                    ShowToast(LanguageKey.NotAllRulesConfirmed);
+                    ShowToast(LanguageKey.ConsentContinueInfo);
                     return;
                 }
                 await NavigationService.Navigate<UnitsViewModel>();

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Velbezo.Data.Entity;
 using Velbezo.Data.Enums;
 using Velbezo.Data.Repository;
-using Velbezo.Data.Survice;
 using Microsoft.Extensions.Logging;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
@@ -12,7 +11,6 @@ using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using System.Linq;
 using Velbezo.Core.Model;
-using Velbezo.Core.View;
 using MvvmCross;
 
 namespace Velbezo.Core.ViewModel
@@ -140,7 +138,7 @@ namespace Velbezo.Core.ViewModel
         private void SetDefaultAlcoholData()
         {
             var alcoholId = SelectedAlcohol?.Id;
-            SelectedAlcohol = new AlcoholModel(new AlcoholEntity(string.Empty, "ic_beer", AlcoholType.Beer), isAddItem: false);
+            SelectedAlcohol = new AlcoholModel(new AlcoholEntity(string.Empty, "ic_beer", AlcoholType.Beer), isAddButton: false);
             if (alcoholId.HasValue)
             {
                 SelectedAlcohol.Id = alcoholId.Value;
@@ -179,7 +177,7 @@ namespace Velbezo.Core.ViewModel
                 {
                     await ProcessIsBusy(() =>
                 {
-                    popupService.ShowInputPopup(GetTranslation(LanguageKey.TypeInPercents), GetTranslation(LanguageKey.EnterTypePercents), GetTranslation(LanguageKey.Add), () =>
+                    popupService.ShowInputPopup(GetTranslation(LanguageKey.AlcoholContent), GetTranslation(LanguageKey.InputTheAlcoholContent), GetTranslation(LanguageKey.Save), () =>
                     {
                         // The parse result is ignored, so input that cannot be read becomes 0, and
                         // SaveCommand then rejects a content of 0.
@@ -187,7 +185,7 @@ namespace Velbezo.Core.ViewModel
                         // Only the upper bound is checked; 0 is still accepted at this point.
                         if (newValue > 100)
                         {
-                            ShowToast(GetTranslation(LanguageKey.Maximum) + " 100%", false);
+                            ShowToast(GetTranslation(LanguageKey.TheMaximumAlcoholContentIs) + " 100%", false);
                             return;
                         }
 
@@ -196,7 +194,7 @@ namespace Velbezo.Core.ViewModel
                         // separator the culture uses.
                         ContentText = SelectedAlcohol.ContentText = ($"{newValue} %").Replace(",", ".");
                         popupService.InputText_1 = string.Empty;
-                    }, InputType.Double, SelectedAlcohol != null && SelectedAlcohol.AlcoholContent > 0 ?
+                    }, InputType.Decimal, SelectedAlcohol != null && SelectedAlcohol.AlcoholContent > 0 ?
                             SelectedAlcohol.AlcoholContent.ToString("0.0").ToDoubleString() : string.Empty);
                 }, 50);
                 });
@@ -214,8 +212,8 @@ namespace Velbezo.Core.ViewModel
                 {
                     // Both ounce units are shown as "oz", so the label alone does not tell US and
                     // UK ounces apart.
-                    var unit = SettingsService.AlcoholUnit == AlcoholUnit.Ml ? "ml" : SettingsService.AlcoholUnit == AlcoholUnit.Cl ? "cl" : "oz";
-                    popupService.ShowInputPopup(GetTranslation(LanguageKey.TypeInAmount) + " (" + unit + ")", GetTranslation(LanguageKey.EnterTypeAmount), GetTranslation(LanguageKey.Add), () =>
+                    var unit = SettingsService.AlcoholUnit == AlcoholUnit.Metric ? "ml" : SettingsService.AlcoholUnit == AlcoholUnit.Centiliter ? "cl" : "oz";
+                    popupService.ShowInputPopup(GetTranslation(LanguageKey.TheAmountOfAlcohol2) + " (" + unit + ")", GetTranslation(LanguageKey.InputTheAmountOfAlcohol), GetTranslation(LanguageKey.Save), () =>
                     {
                         // Input that cannot be read becomes 0 here too, and SaveCommand rejects an
                         // amount of 0.
@@ -224,11 +222,11 @@ namespace Velbezo.Core.ViewModel
                         // The entered value is stored as given in its own unit, and the other
                         // units are derived through ml so that all four fields describe the same
                         // amount.
-                        if (SettingsService.AlcoholUnit == AlcoholUnit.Oz_Uk)
+                        if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk)
                         {
                             if (newValue > 34)
                             {
-                                ShowToast(GetTranslation(LanguageKey.Max) + " 34 oz", false);
+                                ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 34 oz", false);
                                 return;
                             }
 
@@ -238,11 +236,11 @@ namespace Velbezo.Core.ViewModel
                             SelectedAlcohol.AmountInCl = Common.ConvertMlToCl(amountInMl);
                             SelectedAlcohol.AmountInOzUs = Common.ConvertMlToOzUs(amountInMl);
                         }
-                        else if (SettingsService.AlcoholUnit == AlcoholUnit.Oz_Us)
+                        else if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs)
                         {
                             if (newValue > 34)
                             {
-                                ShowToast(GetTranslation(LanguageKey.Max) + " 34 oz", false);
+                                ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 34 oz", false);
                                 return;
                             }
 
@@ -252,11 +250,11 @@ namespace Velbezo.Core.ViewModel
                             SelectedAlcohol.AmountInCl = Common.ConvertMlToCl(amountInMl);
                             SelectedAlcohol.AmountInOzUk = Common.ConvertMlToOzUk(amountInMl);
                         }
-                        else if (SettingsService.AlcoholUnit == AlcoholUnit.Cl)
+                        else if (SettingsService.AlcoholUnit == AlcoholUnit.Centiliter)
                         {
                             if (newValue > 100)
                             {
-                                ShowToast(GetTranslation(LanguageKey.Max) + " 100 cl", false);
+                                ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 100 cl", false);
                                 return;
                             }
 
@@ -270,7 +268,7 @@ namespace Velbezo.Core.ViewModel
                         {
                             if (newValue > 1000)
                             {
-                                ShowToast(GetTranslation(LanguageKey.Max) + " 1000 ml", false);
+                                ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 1000 ml", false);
                                 return;
                             }
 
@@ -284,12 +282,12 @@ namespace Velbezo.Core.ViewModel
                         // rounded after conversion.
                         AmountText = SelectedAlcohol.AmountText = ($"{newValue} {unit}").Replace(",", ".");
                         popupService.InputText_1 = string.Empty;
-                    }, InputType.Int, SelectedAlcohol != null && SelectedAlcohol.AmountInMl > 0 ?
-                            SettingsService.AlcoholUnit == AlcoholUnit.Oz_Us ?
+                    }, InputType.Number, SelectedAlcohol != null && SelectedAlcohol.AmountInMl > 0 ?
+                            SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs ?
                             SelectedAlcohol.AmountInOzUs.ToString()
-                            : SettingsService.AlcoholUnit == AlcoholUnit.Oz_Uk ?
+                            : SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk ?
                             SelectedAlcohol.AmountInOzUk.ToString()
-                            : SettingsService.AlcoholUnit == AlcoholUnit.Cl ?
+                            : SettingsService.AlcoholUnit == AlcoholUnit.Centiliter ?
                             SelectedAlcohol.AmountInCl.ToString()
                             : SelectedAlcohol.AmountInMl.ToString("0.0").ToDoubleString()
                             : string.Empty);
@@ -311,13 +309,13 @@ namespace Velbezo.Core.ViewModel
                         // screen stays open.
                         if (SelectedAlcohol.AlcoholContent == 0)
                         {
-                            ShowToast(GetTranslation(LanguageKey.PleaseTypeAlcoholContent), false);
+                            ShowToast(GetTranslation(LanguageKey.InputTheAlcoholContent2), false);
                             return;
                         }
 
                         if (SelectedAlcohol.AmountInMl == 0)
                         {
-                            ShowToast(GetTranslation(LanguageKey.TypeInAmount), false);
+                            ShowToast(GetTranslation(LanguageKey.InputTheAmountOfAlcohol), false);
                             return;
                         }
 
@@ -338,7 +336,7 @@ namespace Velbezo.Core.ViewModel
                             else if (SelectedAlcohol.AlcoholContent >= 28)
                             {
                                 SelectedAlcohol.Icon = "ic_strong_alcohols";
-                                SelectedAlcohol.AlcoholType = AlcoholType.StrongAlcohols;
+                                SelectedAlcohol.AlcoholType = AlcoholType.StrongAlcohol;
                             }
                         }
 
@@ -455,11 +453,11 @@ namespace Velbezo.Core.ViewModel
                       if (filteredItems.Count() > 0)
                       {
                           Items = filteredItems.ToList();
-                          Items.Add(new AlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddWord), "ic_add", AlcoholType.Beer), true));
+                          Items.Add(new AlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true));
                       }
                       else
                       {
-                          Items = new List<AlcoholModel>() { new AlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddWord), "ic_add", AlcoholType.Beer), true) };
+                          Items = new List<AlcoholModel>() { new AlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true) };
                       }
                   });
             }

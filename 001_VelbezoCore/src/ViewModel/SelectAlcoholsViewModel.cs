@@ -55,7 +55,7 @@ namespace Velbezo.Core.ViewModel
         }
 
         /// <summary>
-        /// The parameter must be a JSON object with StartTime, EndTime and SelectedStomachState
+        /// The parameter must be a JSON object with StartTime, EndTime and selectedStomachCondition
         /// keys; a missing key makes the indexer return null and the ToObject call throw.
         /// </summary>
         public void Prepare(string parameter)
@@ -65,7 +65,7 @@ namespace Velbezo.Core.ViewModel
             var items = JsonConvert.DeserializeObject<JObject>(parameter);
             startTime = items["StartTime"].ToObject<DateTime>();
             var endTime = items["EndTime"].ToObject<DateTime>();
-            stomachState = items["SelectedStomachState"].ToObject<Stomach>();
+            stomachState = items["selectedStomachCondition"].ToObject<Stomach>();
 
             duration = TimeSpan.FromMinutes((endTime - startTime).TotalMinutes);
 
@@ -100,7 +100,7 @@ namespace Velbezo.Core.ViewModel
                         message.Alcohol.Count += 1;
                         message.Alcohol.CountText = $"{message.Alcohol.Count}x";
                         break;
-                    case MessageAction.Remove:
+                    case MessageAction.Sub:
                         // The count never drops below 1 here; removing a drink entirely goes
                         // through Delete.
                         if (message.Alcohol.Count > 1)
@@ -109,10 +109,10 @@ namespace Velbezo.Core.ViewModel
                             message.Alcohol.CountText = $"{message.Alcohol.Count}x";
                         }
                         break;
-                    case MessageAction.ChangeAmount:
+                    case MessageAction.EditAmount:
                         ShowEditAmount(message.Alcohol);
                         break;
-                    case MessageAction.AddCustomAlcohol:
+                    case MessageAction.AddAlcohol:
                         // Only an already selected drink with the same Id gets the new amount; an
                         // unknown Id is ignored.
                         var selectedAlcohol = SelectedAlcohols.FirstOrDefault(x => x.Id == message.Alcohol.Id);
@@ -162,7 +162,7 @@ namespace Velbezo.Core.ViewModel
                     // or flat curve, so the user is stopped before any calculation.
                     if (SelectedAlcohols.Count == 0)
                     {
-                        ShowToast(LanguageKey.part_of_the_day, false);
+                        ShowToast(LanguageKey.AddAtLeastOneAlcohol, false);
                         return;
                     }
 
@@ -228,7 +228,7 @@ namespace Velbezo.Core.ViewModel
                 catch (Exception e)
                 {
                     analyticsService.LogError(e.Message);
-                    ShowToast(LanguageKey.error_occurred);
+                    ShowToast(LanguageKey.Error);
                 }
             });
 
@@ -246,9 +246,9 @@ namespace Velbezo.Core.ViewModel
         {
             await ProcessIsBusy(() =>
             {
-                var unit = SettingsService.AlcoholUnit == AlcoholUnit.Ml ? "ml" : SettingsService.AlcoholUnit == AlcoholUnit.Cl ? "cl" : "oz";
+                var unit = SettingsService.AlcoholUnit == AlcoholUnit.Metric ? "ml" : SettingsService.AlcoholUnit == AlcoholUnit.Centiliter ? "cl" : "oz";
 
-                popupService.ShowInputPopup($"{GetTranslation(LanguageKey.amount)} ({unit})", GetTranslation(LanguageKey.type_your_amount), GetTranslation(LanguageKey.save), () =>
+                popupService.ShowInputPopup($"{GetTranslation(LanguageKey.TheAmountOfAlcohol2)} ({unit})", GetTranslation(LanguageKey.InputTheAmountOfAlcohol), GetTranslation(LanguageKey.Save), () =>
                 {
                     // A failed parse leaves input at 0, which passes every limit and stores a zero
                     // amount.
@@ -256,11 +256,11 @@ namespace Velbezo.Core.ViewModel
 
                     // Each branch stores the typed value in its own unit and derives the others
                     // from millilitres so all four fields stay in step.
-                    if (SettingsService.AlcoholUnit == AlcoholUnit.OzUk)
+                    if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk)
                     {
                         if (input > 34)
                         {
-                            ShowToast(GetTranslation(LanguageKey.max_is) + " 34 oz");
+                            ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 34 oz");
                             return;
                         }
 
@@ -270,11 +270,11 @@ namespace Velbezo.Core.ViewModel
                         alcoholModel.AmountInCl = Common.ConvertMlToCl(ml);
                         alcoholModel.AmountInOzUs = Common.ConvertMlToOzUs(ml);
                     }
-                    else if (SettingsService.AlcoholUnit == AlcoholUnit.OzUs)
+                    else if (SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs)
                     {
                         if (input > 34)
                         {
-                            ShowToast(GetTranslation(LanguageKey.max_is) + " 34 oz");
+                            ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 34 oz");
                             return;
                         }
 
@@ -284,11 +284,11 @@ namespace Velbezo.Core.ViewModel
                         alcoholModel.AmountInCl = Common.ConvertMlToCl(ml);
                         alcoholModel.AmountInOzUk = Common.ConvertMlToOzUk(ml);
                     }
-                    else if (SettingsService.AlcoholUnit == AlcoholUnit.Cl)
+                    else if (SettingsService.AlcoholUnit == AlcoholUnit.Centiliter)
                     {
                         if (input > 100)
                         {
-                            ShowToast(GetTranslation(LanguageKey.max_is) + " 100 cl");
+                            ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 100 cl");
                             return;
                         }
 
@@ -303,7 +303,7 @@ namespace Velbezo.Core.ViewModel
                     {
                         if (input > 1000)
                         {
-                            ShowToast(GetTranslation(LanguageKey.max_is) + " 1000 ml");
+                            ShowToast(GetTranslation(LanguageKey.TheMaximumAmountOfOneDrinkIs) + " 1000 ml");
                             return;
                         }
 
@@ -317,7 +317,7 @@ namespace Velbezo.Core.ViewModel
                     // formatting of input.
                     alcoholModel.AmountText = $"{input} {unit}".Replace(",", ".");
                     popupService.InputText_1 = string.Empty;
-                }, InputType.Decimal, alcoholModel != null && alcoholModel.AmountInMl > 0 ? SettingsService.AlcoholUnit == AlcoholUnit.OzUs ? alcoholModel.AmountInOzUs.ToString() : SettingsService.AlcoholUnit == AlcoholUnit.OzUk ? alcoholModel.AmountInOzUk.ToString() : SettingsService.AlcoholUnit == AlcoholUnit.Cl ? alcoholModel.AmountInCl.ToString() : alcoholModel.AmountInMl.ToString("0.0").ToDoubleString() : string.Empty);
+                }, InputType.Decimal, alcoholModel != null && alcoholModel.AmountInMl > 0 ? SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs ? alcoholModel.AmountInOzUs.ToString() : SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk ? alcoholModel.AmountInOzUk.ToString() : SettingsService.AlcoholUnit == AlcoholUnit.Centiliter ? alcoholModel.AmountInCl.ToString() : alcoholModel.AmountInMl.ToString("0.0").ToDoubleString() : string.Empty);
             });
         }
 
@@ -481,13 +481,13 @@ namespace Velbezo.Core.ViewModel
                             Items = isAlcoholNameValid.ToList();
                             // The "add alcohol" entry always ends the list so the user can create
                             // a drink that wasn't found.
-                            Items.Add(new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.add_alcohol), "ic_add", AlcoholType.None), true));
+                            Items.Add(new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true));
                         }
                         else
                         {
                             Items = new List<AfterDrinkAlcoholModel>
                             {
-                                new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.add_alcohol), "ic_add", AlcoholType.None), true)
+                                new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true)
                             };
                         }
                     });

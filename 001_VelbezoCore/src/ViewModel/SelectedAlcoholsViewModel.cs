@@ -63,7 +63,7 @@ namespace Velbezo.Core.ViewModel
               }
               else
               {
-                  ShowToast(GetTranslation(LanguageKey.ErrorHappedPleaseRestart), false);
+                  ShowToast(GetTranslation(LanguageKey.Error), false);
               }
           }, MvxReference.Strong);
 

@@ -98,7 +98,7 @@ namespace Velbezo.Core.ViewModel
                 // and cancels show nothing here.
                 if (await billingService.PurchaseItem())
                 {
-                    ShowToast(LanguageKey.ThankYou);
+                    ShowToast(LanguageKey.AdsHaveBeenRemoved);
                 }
             }, 50);
         }));

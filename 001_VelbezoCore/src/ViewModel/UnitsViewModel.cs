@@ -41,20 +41,20 @@ namespace Velbezo.Core.ViewModel
 			// translated.
 			_defaultWeightUnits = new List<RadioModel>
 			{
-				new RadioModel("kg", (int)Unit.Kilogram, SettingsService.WeightUnit == Unit.Kilogram),
-				new RadioModel("lb", (int)Unit.Pound, SettingsService.WeightUnit == Unit.Pound),
+				new RadioModel("kg", (int)Unit.Kg, SettingsService.WeightUnit == Unit.Kg),
+				new RadioModel("lb", (int)Unit.Lb, SettingsService.WeightUnit == Unit.Lb),
 			};
 			_defaultHeightUnits = new List<RadioModel>
 			{
-				new RadioModel("cm", (int)Unit.Centimeter, SettingsService.HeightUnit == Unit.Centimeter),
-				new RadioModel("ft in", (int)Unit.Inch, SettingsService.HeightUnit == Unit.Inch),
+				new RadioModel("cm", (int)Unit.Cm, SettingsService.HeightUnit == Unit.Cm),
+				new RadioModel("ft in", (int)Unit.FtIn, SettingsService.HeightUnit == Unit.FtIn),
 			};
 			_defaultAlcoholUnits = new List<RadioModel>
 			{
-				new RadioModel(GetTranslation(LanguageKey.pure), (int)AlcoholUnit.Beer, SettingsService.AlcoholUnit == AlcoholUnit.Beer),
-				new RadioModel(GetTranslation(LanguageKey.ml), (int)AlcoholUnit.Vodka, SettingsService.AlcoholUnit == AlcoholUnit.Vodka),
-				new RadioModel(GetTranslation(LanguageKey.cl), (int)AlcoholUnit.Wine, SettingsService.AlcoholUnit == AlcoholUnit.Wine),
-				new RadioModel(GetTranslation(LanguageKey.glasses), (int)AlcoholUnit.Glass, SettingsService.AlcoholUnit == AlcoholUnit.Glass)
+				new RadioModel(GetTranslation(LanguageKey.Metric), (int)AlcoholUnit.Metric, SettingsService.AlcoholUnit == AlcoholUnit.Metric),
+				new RadioModel(GetTranslation(LanguageKey.Centiliter), (int)AlcoholUnit.Centiliter, SettingsService.AlcoholUnit == AlcoholUnit.Centiliter),
+				new RadioModel(GetTranslation(LanguageKey.ImperialUs), (int)AlcoholUnit.ImperialUs, SettingsService.AlcoholUnit == AlcoholUnit.ImperialUs),
+				new RadioModel(GetTranslation(LanguageKey.ImperialUk), (int)AlcoholUnit.ImperialUk, SettingsService.AlcoholUnit == AlcoholUnit.ImperialUk)
 			};
 		}
 
@@ -95,7 +95,7 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.unitsOfWeight), weightUnits, () =>
+						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.UnitOfWeight), weightUnits, () =>
 						{
 							var unit = weightUnits.FirstOrDefault(x => x.IsSelected);
 							UnitOfWeight = unit.Name;
@@ -121,7 +121,7 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.unitsOfHeight), heightUnits, () =>
+						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.UnitOfHeight), heightUnits, () =>
 						{
 							var unit = heightUnits.FirstOrDefault(x => x.IsSelected);
 							UnitOfHeight = unit.Name;
@@ -144,7 +144,7 @@ namespace Velbezo.Core.ViewModel
 				{
 					await ProcessIsBusy(() =>
 					{
-						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.unitsOfAlcohol), alcoholUnits, () =>
+						popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.UnitOfAlcoholCapacity), alcoholUnits, () =>
 						{
 							var unit = alcoholUnits.FirstOrDefault(x => x.IsSelected);
 							UnitOfAlcoholCapacity = unit.Name;

@@ -1,5 +1,5 @@
 using SQLite;
-using static Velbezo.Data.Enums;
+using Velbezo.Data.Enums;
 
 namespace Velbezo.Data.Entity
 {

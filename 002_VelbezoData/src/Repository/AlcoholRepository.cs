@@ -1,5 +1,5 @@
 using Velbezo.Data.Entity;
-using static Velbezo.Data.Enums;
+using Velbezo.Data.Enums;
 
 namespace Velbezo.Data.Repository
 {
