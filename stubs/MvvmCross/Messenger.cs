@@ -27,7 +27,6 @@ namespace MvvmCross.Plugin.Messenger
 
     public class MvxSubscriptionToken
     {
-        public Guid Id { get; } = Guid.NewGuid();
     }
 
     public interface IMvxMessenger

@@ -27,9 +27,6 @@ namespace Plugin.InAppBilling
 
     public class InAppBillingPurchaseException : Exception
     {
-        public InAppBillingPurchaseException(string message) : base(message)
-        {
-        }
     }
 
     public interface IInAppBilling

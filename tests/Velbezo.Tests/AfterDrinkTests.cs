@@ -100,13 +100,13 @@ namespace Velbezo.Tests
             Assert.Equal(new[] { 0.12, 0.24 }, empty.Results.Take(2).Select(r => r.Value));
             Assert.Equal(start.AddMinutes(30), empty.Results[0].Date);
 
-            app.Host.Close(empty);
+            await app.Host.Close(empty);
             var half = await Result(app, from, to, "1", 500);
             Assert.Equal(start.AddMinutes(60), half.Results[0].Date);
 
             // Full starts an hour later, burns 0.120 an hour (0.12, 0.23, 0.17, ...), halves the first
             // value and puts a third of that at the first hour.
-            app.Host.Close(half);
+            await app.Host.Close(half);
             var full = await Result(app, from, to, "2", 500);
             Assert.Equal(new[] { 0.04, 0.12, 0.23, 0.17 }, full.Results.Take(4).Select(r => r.Value));
             Assert.Equal(new[] { 60, 90, 120 }, full.Results.Take(3).Select(r => (int)(r.Date - start).TotalMinutes));
@@ -119,7 +119,7 @@ namespace Velbezo.Tests
             SettingsService.WeightKg = 120;
             var heavy = await Result(app, "-120", "-90", "0", 1000);
             SettingsService.WeightKg = 50;
-            app.Host.Close(heavy);
+            await app.Host.Close(heavy);
             var light = await Result(app, "-120", "-90", "0", 1000);
 
             // 39.5 g in half an hour: 120 kg at 180 cm (BMI 37) holds 84 + 5.85 kg of water, 50 kg

@@ -32,11 +32,11 @@ namespace Velbezo.Tests
             await limit.SelectCountryCommand.ExecuteAsync(germany);
             Assert.Equal((0.5, germany.Id), (SettingsService.SelectedLimit, SettingsService.SelectedCountryId));
             Assert.Single(limit.Countries, c => c.IsChecked);
-            app.Host.Close(limit);
+            await app.Host.Close(limit);
 
             await settings.ChangeUnitCommand.ExecuteAsync();
             Assert.False(((UnitsViewModel)app.Host.Current).IsContinueButtonVisible);
-            app.Host.Close(app.Host.Current);
+            await app.Host.Close(app.Host.Current);
 
             settings.IsNightMode = true;
             Assert.True(app.Printed("event: SettingsViewModel.NightModeChangeEvent"));
