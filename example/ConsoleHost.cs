@@ -141,22 +141,17 @@ namespace Velbezo.Example
             Render(true);
             while (true)
             {
-                Console.Write("> ");
-                var line = _input.ReadLine();
-                if (line == null || line.Trim() == "quit")
+                var line = Popups.ReadLine("> ");
+                if (line == null || line == "quit")
                 {
                     break;
                 }
-                if (_input != Console.In || Console.IsInputRedirected)
-                {
-                    Console.WriteLine(line);
-                }
-                if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#"))
+                if (line.Length == 0 || line.StartsWith("#"))
                 {
                     continue;
                 }
 
-                var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 try
                 {
                     Execute(words).GetAwaiter().GetResult();
@@ -345,12 +340,12 @@ namespace Velbezo.Example
                 case "SelectStartTimeEvent" when PickTime() is DateTime start:
                     var afterDrink = (AfterDrinkCalculatorViewModel)viewModel;
                     afterDrink.StartTime = start;
-                    afterDrink.StartTimeText = $"{start.Day:00}.{start.Month:00}.{start.Year} | {start.ToShortTimeString()}";
+                    afterDrink.StartTimeText = PickerText(start);
                     break;
                 case "SelectEndTimeEvent" when PickTime() is DateTime end:
                     var calculator = (AfterDrinkCalculatorViewModel)viewModel;
                     calculator.EndTime = end;
-                    calculator.EndTimeText = $"{end.Day:00}.{end.Month:00}.{end.Year} | {end.ToShortTimeString()}";
+                    calculator.EndTimeText = PickerText(end);
                     break;
                 case "SelectDrinkTimeEvent" when PickTime() is DateTime drinkTime:
                     var selectAlcohol = (SelectAlcoholViewModel)viewModel;
@@ -367,6 +362,11 @@ namespace Velbezo.Example
                     break;
             }
         }
+
+        /// <summary>
+        /// As View/AfterDrinkCalculatorFragment.cs shows a picked time: "05.03.2021 | 21:30".
+        /// </summary>
+        private static string PickerText(DateTime date) => $"{date.Day:00}.{date.Month:00}.{date.Year} | {date.ToShortTimeString()}";
 
         private DateTime? PickTime()
         {

@@ -182,9 +182,15 @@ namespace Velbezo.Example
             }
         }
 
-        private string Read(string prompt)
+        private string Read(string prompt) => ReadLine($"  {prompt}> ");
+
+        /// <summary>
+        /// Reads one line of the host's input after the prompt, echoing it when the input is piped;
+        /// null at its end.
+        /// </summary>
+        public string ReadLine(string prompt)
         {
-            Console.Write($"  {prompt}> ");
+            Console.Write(prompt);
             var line = _input.ReadLine();
             if (_input != Console.In || Console.IsInputRedirected) Console.WriteLine(line);
             return line?.Trim();
