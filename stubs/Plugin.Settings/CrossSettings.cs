@@ -35,12 +35,14 @@ namespace Plugin.Settings
     }
 
     /// <summary>
-    /// Every call reads the file, and every write saves it, so the values always match the file
-    /// at the current local application data folder.
+    /// The values of the file at the current local application data folder are kept in memory,
+    /// read again when that folder changes, and every write saves the file.
     /// </summary>
     public class SettingsImplementation : ISettings
     {
         private static readonly object FileLock = new object();
+        private static string _loadedPath;
+        private static Dictionary<string, string> _values;
 
         private static string FilePath => Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
@@ -73,17 +75,23 @@ namespace Plugin.Settings
             {
                 var values = Read();
                 values[key] = text;
-                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-                File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
+                Directory.CreateDirectory(Path.GetDirectoryName(_loadedPath));
+                File.WriteAllText(_loadedPath, JsonSerializer.Serialize(values));
                 return true;
             }
         }
 
         private static Dictionary<string, string> Read()
         {
-            return File.Exists(FilePath)
-                ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
-                : new Dictionary<string, string>();
+            var path = FilePath;
+            if (path != _loadedPath)
+            {
+                _values = File.Exists(path)
+                    ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path))
+                    : new Dictionary<string, string>();
+                _loadedPath = path;
+            }
+            return _values;
         }
     }
 }
