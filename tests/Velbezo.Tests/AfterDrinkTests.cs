@@ -65,10 +65,24 @@ namespace Velbezo.Tests
             var sober = start.AddMinutes(180);
             Assert.Equal($"{sober.ToShortDateString()} {sober.ToShortTimeString()}", result.SoberTime);
             Assert.False(result.IsSober);
-            Assert.Matches(@"^Time to full sobriety: (2 h 59|3 h 00) min\.$", result.InfoText);
+            Assert.Matches(@"^Time to full sobriety: (0 h 59|1 h 00) min\.$", result.InfoText);
 
             await result.ShowDetailsCommand.ExecuteAsync();
             Assert.Equal(10, ((ResultDetailsViewModel)app.Host.Current).Results.OfType<ResultValueModel>().Count());
+        }
+
+        [Fact]
+        public async Task APickedDrinkKeepsItsAmountInTheChosenUnit()
+        {
+            var app = TestApp.SetUp();
+            SettingsService.AlcoholUnit = AlcoholUnit.Centiliter;
+            var drinks = await Window(app, "-120", "-60", "0");
+            await Pick(app, drinks, "Lager");
+
+            app.Answers.Add("cancel");
+            drinks.SelectedAlcohols[0].EditAmountCommand.Execute(null);
+            TestApp.WaitFor(() => app.Printed("popup: Amount of the drink (cl)"));
+            Assert.True(app.Printed("(Enter the amount of the drink) [41]"));
         }
 
         [Fact]

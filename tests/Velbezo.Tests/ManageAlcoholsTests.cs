@@ -87,6 +87,12 @@ namespace Velbezo.Tests
             Assert.True(app.Printed("toast: Fill in all fields."));
             Assert.Same(add, app.Host.Current);
 
+            app.Answers.Add("-5");
+            await add.SelectAlcoholContentCommand.ExecuteAsync();
+            Assert.True(app.Printed("toast: Incorrect data entered."));
+            await add.ContinueCommand.ExecuteAsync();
+            Assert.Same(add, app.Host.Current);
+
             app.Answers.Add("  ", "2.5");
             await add.SelectNameCommand.ExecuteAsync();
             await add.SelectAlcoholContentCommand.ExecuteAsync();

@@ -75,6 +75,9 @@ namespace Velbezo.Core.Model
 
             AmountText = alcohol.AmountText;
             AmountInMl = alcohol.AmountInMl;
+            AmountInCl = alcohol.AmountInCl;
+            AmountInOzUs = alcohol.AmountInOzUs;
+            AmountInOzUk = alcohol.AmountInOzUk;
 
             AlcoholContent = alcohol.AlcoholContent;
             // A decimal comma is replaced with a dot, so 4,5 becomes "4.5 %" whatever the culture.

@@ -38,9 +38,8 @@ namespace Velbezo.Core.ViewModel
 
         public void Prepare(CustomAlcoholModel parameter)
         {
-            // The loading runs in the background and is not awaited, so Prepare returns before
-            // AlcoholTypes and the fields are set. Commands that run before it finishes see null
-            // values.
+            // The loading runs on a background thread and Prepare waits for it, so AlcoholTypes and
+            // the fields are set before the view and its commands can read them.
             Task.Run(async () =>
             {
                 AlcoholTypes = new List<Data.Entity.AlcoholTypeEntity>();
@@ -70,7 +69,7 @@ namespace Velbezo.Core.ViewModel
                     action = MessageAction.Edit;
                     IsDeleteButtonVisible = true;
                 }
-            });
+            }).Wait();
         }
 
         public override void ViewDestroy(bool viewFinishing = true)
@@ -147,10 +146,14 @@ namespace Velbezo.Core.ViewModel
                             GetTranslation(LanguageKey.Save),
                             () =>
                             {
-                                // A failed parse leaves 0, which passes the limit check.
                                 // AllowDecimalPoint with the invariant culture accepts only digits
-                                // and a '.', with no sign or thousands separator.
-                                double.TryParse(popupService.InputText_1.Trim().ToDoubleString(), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out var parsedInputText);
+                                // and a '.', with no sign or thousands separator; other text is
+                                // refused, so ContinueCommand only ever parses readable content.
+                                if (!double.TryParse(popupService.InputText_1.Trim().ToDoubleString(), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out var parsedInputText))
+                                {
+                                    ShowToast(LanguageKey.IncorrectDataEntered);
+                                    return;
+                                }
 
                                 if (parsedInputText > 100)
                                 {
@@ -158,8 +161,7 @@ namespace Velbezo.Core.ViewModel
                                     return;
                                 }
 
-                                // The raw normalised input is stored, not the parsed number, so
-                                // unparseable text can reach ContinueCommand.
+                                // The normalised input is stored as typed, not the parsed number.
                                 AlcoholContentText = popupService.InputText_1.Trim().ToDoubleString() + " %";
                                 popupService.InputText_1 = string.Empty;
                             }, InputType.Decimal, AlcoholContentText.Replace("%", string.Empty).Trim());
@@ -193,9 +195,9 @@ namespace Velbezo.Core.ViewModel
                             return;
                         }
 
-                        // double.Parse throws on text it cannot read, such as a leading minus. It
-                        // and TryParse below use the same style and culture, so a value that
-                        // passes here parses to the same number.
+                        // The content popup stores only text that parses. double.Parse and
+                        // TryParse below use the same style and culture, so a value that passes
+                        // here parses to the same number.
                         if (double.Parse(content, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture) > 100)
                         {
                             ShowToast(LanguageKey.TheMaximumAlcoholContentIs);

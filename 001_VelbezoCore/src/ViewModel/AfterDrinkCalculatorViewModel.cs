@@ -146,7 +146,7 @@ namespace Velbezo.Core.ViewModel
                                selectedStomachCondition = (Stomach)stomachContitionsRadioModels.FirstOrDefault(x => x.IsSelected).Value;
                                SelectedStomachConditionText = GetStomachConditionText();
                            },
-                           () => { stomachContitionsRadioModels = _defaultStomachContitionsRadioModels; });
+                           () => { stomachContitionsRadioModels.ForEach(x => x.IsSelected = x.Value == (int)selectedStomachCondition); });
             });
         }));
 

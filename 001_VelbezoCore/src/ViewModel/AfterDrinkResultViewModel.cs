@@ -36,16 +36,16 @@ namespace Velbezo.Core.ViewModel
             var index = newResults.IndexOf(lastResult);
 
             // The first point at or after the peak whose value is at or below the user's selected
-            // limit.
-            var soberResult = newResults.Skip(index).FirstOrDefault(x => x.Value <= SettingsService.SelectedLimit);
+            // limit; without one, the last point; without any point, none.
+            var soberResult = newResults.Skip(index).FirstOrDefault(x => x.Value <= SettingsService.SelectedLimit) ?? newResults.LastOrDefault();
 
-            IsSober = soberResult.Date < DateTime.Now;
+            IsSober = soberResult == null || soberResult.Date < DateTime.Now;
 
             if(!IsSober)
             {
-                // The countdown runs to the last point's date, not to soberResult. For example, a
-                // gap of 3 h 5 min shows as "3 h 05 min".
-                var end = new TimeSpan(newResults.Last().Date.Ticks);
+                // The countdown runs to soberResult, the shown sober time. For example, a gap of
+                // 3 h 5 min shows as "3 h 05 min".
+                var end = new TimeSpan(soberResult.Date.Ticks);
                 var dTNow = new TimeSpan(DateTime.Now.Ticks);
                 var diff = end - dTNow;
 
@@ -56,7 +56,7 @@ namespace Velbezo.Core.ViewModel
             // The latest point that is not in the future. If there is none, "0 ‰" is shown.
             var currentResult = newResults.LastOrDefault(x => x.Date <= DateTime.Now);
             CurrentPromil = currentResult != null ? $"{currentResult.Value.ToString("0.00").ToDoubleString()} ‰" : "0 ‰";
-            SoberTime = $"{soberResult.Date.ToShortDateString()} {soberResult.Date.ToShortTimeString()}";
+            SoberTime = soberResult != null ? $"{soberResult.Date.ToShortDateString()} {soberResult.Date.ToShortTimeString()}" : "-";
             GramsOfAlcohol = $"{Math.Round(parameter.GramsOfAlcohol, 2).ToString("0.0").ToDoubleString()} g";
 
             Results = new List<ResultValueModel>();

@@ -21,8 +21,8 @@ namespace Velbezo.Core.ViewModel
         {
             base.ViewCreated();
 
-            // The handler is hooked only before initialization; ViewDestroy tests the same flag,
-            // so if initialization finishes in between the handler stays attached.
+            // The handler is hooked only before initialization; ViewDestroy always unhooks it,
+            // because initialization usually finishes while the screen is shown.
             if (!SettingsService.IsAppInitialized)
             {
                 NavigationService.WillNavigate += NavigationService_WillNavigate;
@@ -31,10 +31,7 @@ namespace Velbezo.Core.ViewModel
 
         public override void ViewDestroy(bool viewFinishing = true)
         {
-            if (!SettingsService.IsAppInitialized)
-            {
-                NavigationService.WillNavigate -= NavigationService_WillNavigate;
-            }
+            NavigationService.WillNavigate -= NavigationService_WillNavigate;
 
             base.ViewDestroy(viewFinishing);
         }

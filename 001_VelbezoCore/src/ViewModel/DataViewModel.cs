@@ -176,8 +176,8 @@ namespace Velbezo.Core.ViewModel
 							SettingsService.Sex = (Sex)newSex.Value;
 						}, () =>
 						{
-							// On cancel the list is reset to the default instance.
-							sex = _defaultSex;
+							// On cancel the selection is reset to the stored sex.
+							sex.ForEach(x => x.IsSelected = x.Value == (int)SettingsService.Sex);
 						});
 					});
 				}));
@@ -240,6 +240,7 @@ namespace Velbezo.Core.ViewModel
 							{
 								Height = HeightCm = popupService.InputText_1;
 								popupService.InputText_1 = string.Empty;
+								SaveHeight();
 							}, InputType.Text, HeightCm);
 						}
 						else
@@ -251,12 +252,11 @@ namespace Velbezo.Core.ViewModel
 								Height = Height + "' " + HeightIn + "\"";
 
 								popupService.InputText_1 = popupService.InputText_2 = string.Empty;
+								// Saved on confirm, as weight is; failure is silent here and
+								// ContinueCommand repeats the check.
+								SaveHeight();
 							}, InputType.Text, InputType.Text, HeightFt, HeightIn);
 						}
-						// This runs right after the popup is opened, not inside its confirm
-						// callback, so it may save the previous field values rather than the newly
-						// typed ones.
-						SaveHeight();
 					});
 				}));
 			}

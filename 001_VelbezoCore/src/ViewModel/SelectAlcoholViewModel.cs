@@ -446,14 +446,15 @@ namespace Velbezo.Core.ViewModel
                 _ = Task.Run(async () =>
                   {
                       await Task.Delay(250);
+                      // The suggestions are loaded here when ViewCreated's load has not finished.
+                      if (AutoCompleteList == null) await RefreshAlcohols();
                       // Reads _currentTextHint after the delay, so fast typing filters by the
                       // latest text. Each keystroke still starts its own run, so runs may finish
-                      // out of order.
+                      // out of order; each assigns a whole list of its own.
                       var filteredItems = AutoCompleteList.Where(i => i.Name.RemoveSpecialChars().Contains(_currentTextHint.RemoveSpecialChars()));
                       if (filteredItems.Count() > 0)
                       {
-                          Items = filteredItems.ToList();
-                          Items.Add(new AlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true));
+                          Items = filteredItems.Append(new AlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true)).ToList();
                       }
                       else
                       {

@@ -210,9 +210,9 @@ namespace Velbezo.Core.ViewModel
                         }
                     }
 
-                    // A full stomach needs at least two results, because results[1] is read; a
-                    // short window with no decay step would make this throw into the catch below.
-                    if (stomachState == Stomach.Full)
+                    // A full stomach halves the first value by the second, so it needs at least
+                    // two results; a short window with no decay step leaves one, which is kept.
+                    if (stomachState == Stomach.Full && results.Count > 1)
                     {
                         results.First().Value = Math.Round(results[1].Value / 2, 2);
                         results.Add(new ResultValueModel(startTime.AddHours(1), Math.Round(results.First().Value / 3, 2)));
@@ -473,15 +473,17 @@ namespace Velbezo.Core.ViewModel
                     Task.Run(async () =>
                     {
                         await Task.Delay(250);
+                        // The suggestions are loaded here when ViewCreated's load has not finished.
+                        if (AutoCompleteList == null) await RefreshAlcohols();
 
                         var isAlcoholNameValid = AutoCompleteList.Where(i => i.Name.RemoveSpecialChars().Contains(_currentTextHint.RemoveSpecialChars()));
 
                         if (isAlcoholNameValid.Count() > 0)
                         {
-                            Items = isAlcoholNameValid.ToList();
                             // The "add alcohol" entry always ends the list so the user can create
-                            // a drink that wasn't found.
-                            Items.Add(new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true));
+                            // a drink that wasn't found; it is added before the list is assigned,
+                            // so overlapping searches never add to each other's list.
+                            Items = isAlcoholNameValid.Append(new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true)).ToList();
                         }
                         else
                         {

@@ -105,8 +105,8 @@ namespace Velbezo.Core.ViewModel
 							messenger.Publish(new ClearAlcoholsMessage(this));
 						}, () =>
 						 {
-							 // On cancel the working list is reset to the default instance.
-							 weightUnits = _defaultWeightUnits;
+							 // On cancel the selection is reset to the stored unit.
+							 weightUnits.ForEach(x => x.IsSelected = x.Value == (int)SettingsService.WeightUnit);
 						 });
 					});
 				}));
@@ -129,7 +129,7 @@ namespace Velbezo.Core.ViewModel
 							messenger.Publish(new ClearAlcoholsMessage(this));
 						}, () =>
 						 {
-							 heightUnits = _defaultHeightUnits;
+							 heightUnits.ForEach(x => x.IsSelected = x.Value == (int)SettingsService.HeightUnit);
 						 });
 					});
 				}));
@@ -152,7 +152,7 @@ namespace Velbezo.Core.ViewModel
 							messenger.Publish(new ClearAlcoholsMessage(this));
 						}, () =>
 						 {
-							 alcoholUnits = _defaultAlcoholUnits;
+							 alcoholUnits.ForEach(x => x.IsSelected = x.Value == (int)SettingsService.AlcoholUnit);
 						 });
 					});
 				}));
