@@ -81,10 +81,11 @@ namespace Velbezo.Droid
         }
         protected override ILoggerFactory CreateLogFactory()
         {
-            // Sets the global Serilog logger at Debug level; the logger factory returned below
-            // writes through this global logger.
+            // Sets the global Serilog logger at Debug level with the Crashlytics sink; the logger
+            // factory returned below writes through this global logger.
             Log.Logger = new LoggerConfiguration()
                             .MinimumLevel.Debug()
+                            .WriteTo.Sink(new CrashlyticsLogger(null))
                             .CreateLogger();
             return new SerilogLoggerFactory();
         }

@@ -49,12 +49,13 @@ namespace Velbezo.Droid.Common
 		}
 
 		/// <summary>
-		/// Any destroyed activity clears the reference, even if another activity has since resumed,
-		/// so currentActivity can be null until the next start or resume.
+		/// Only the tracked activity clears the reference, so an activity that finishes after
+		/// another has resumed leaves the resumed one in place.
 		/// </summary>
 		public void OnActivityDestroyed(Activity activity)
 		{
-			this.currentActivity = null;
+			if (this.currentActivity == activity)
+				this.currentActivity = null;
 		}
 
 		public void OnActivityResumed(Activity activity)

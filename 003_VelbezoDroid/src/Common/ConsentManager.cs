@@ -88,13 +88,11 @@ namespace Velbezo.Droid.Common
 			}
 			else
 			{
-				var value = UserMessagingPlatform.GetConsentInformation(_context).ConsentStatus;
-				// Both required and obtained map to Npa "0" (personalised); every other status
-				// maps to "1".
-				if (value == ConsentStatusRequired || value == ConsentStatusObtained)
-					SettingsService.Npa = "0";
-				else
-					SettingsService.Npa = "1";
+				// The status tells only that a choice was made, not which. The form stores the
+				// choice as the IAB TCF purpose consents ("1" per consented purpose, from purpose
+				// 1); Npa is "0" (personalised) only with consent to purposes 1, 3 and 4, else "1".
+				var purposes = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(_context).GetString("IABTCF_PurposeConsents", string.Empty);
+				SettingsService.Npa = purposes.Length >= 4 && purposes[0] == '1' && purposes[2] == '1' && purposes[3] == '1' ? "0" : "1";
 				// Set after Npa so a later check of IsConsentGranted always sees a stored choice.
 				SettingsService.IsConsentGranted = true;
 			}

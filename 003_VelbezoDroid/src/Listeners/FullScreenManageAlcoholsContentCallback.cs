@@ -10,7 +10,7 @@ namespace Velbezo.Droid.Listeners
     /// <summary>
     /// Interstitial callbacks for the manage-alcohols screen.
     /// </summary>
-    public class FullScreenManageAlcoholsContentCallback : FullScreenContentCallback
+    public class FullScreenManageAlcoholsContentCallback : Android.Gms.Ads.FullScreenContentCallback
     {
         private readonly ManageAlcoholsFragment _fragment;
 
@@ -40,6 +40,8 @@ namespace Velbezo.Droid.Listeners
             base.OnAdFailedToShowFullScreenContent(p0);
             BaseViewModel.analyticsService.LogEvent("OnAdFailedToShowFullScreenContent", nameof(AdError), p0.Message);
             _fragment.MainActivity.interstitialAd = null;
+            // The flow goes on without the ad, as after a dismissed one.
+            _fragment.ViewModel.Continue();
         }
 
         public override void OnAdShowedFullScreenContent()

@@ -45,7 +45,7 @@ namespace Velbezo.Droid.Listeners
                 {
                     // Cancels a pending idle hide so it cannot fade out the view that is being
                     // shown.
-                    handler.RemoveCallbacksAndMessages(hideButtonRunnable);
+                    handler.RemoveCallbacks(hideButtonRunnable);
                     SetVisibility(true);
                 }
             }
@@ -59,7 +59,7 @@ namespace Velbezo.Droid.Listeners
             {
                 if (_view.Visibility == ViewStates.Visible)
                 {
-                    handler.RemoveCallbacksAndMessages(hideButtonRunnable);
+                    handler.RemoveCallbacks(hideButtonRunnable);
                     // Restarted on each idle, so the view hides 2000 ms after the last scroll
                     // stops.
                     handler.PostDelayed(hideButtonRunnable, 2000);

@@ -103,9 +103,10 @@ namespace Velbezo.Droid.Service
             try
             {
                 var context = CrossCurrentActivity.Current.Activity;
+                var snackBarView = (View)view;
                 context.RunOnUiThread(() =>
                 {
-                    var snackBar = Snackbar.Make((View)view, message, lengthIndefinite);
+                    var snackBar = Snackbar.Make(snackBarView, message, lengthIndefinite);
                     // The action text is used only when an action is given; with no action the
                     // snackbar has no button.
                     if (action != null) snackBar.SetAction(actionText, (s) => action());

@@ -185,9 +185,9 @@ namespace Velbezo.Droid.View
                 }
                 catch (Exception ex)
                 {
-                    // Only the message is logged; after an exception, neither the ad nor Continue
-                    // runs.
+                    // Only the message is logged, and the flow goes on without the ad.
                     ViewModel.analyticsService.LogError(ex.Message);
+                    ViewModel.Continue();
                 }
             });
         }

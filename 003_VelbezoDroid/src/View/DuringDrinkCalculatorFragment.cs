@@ -144,6 +144,7 @@ namespace Velbezo.Droid.View
                 catch (Exception ex)
                 {
                     ViewModel.analyticsService.LogError(ex.Message);
+                    ViewModel.Continue();
                 }
             });
         }

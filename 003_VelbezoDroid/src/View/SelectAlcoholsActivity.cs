@@ -31,7 +31,7 @@ namespace Velbezo.Droid.View
         {
             base.OnCreate(bundle);
 
-            SetContentView(Resource.Layout.select_alcohol_activity);
+            SetContentView(Resource.Layout.select_alcohols_activity);
             // The toolbar field has to be set before SetToolbar is called.
             toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             Cheeseknife.Bind(this);

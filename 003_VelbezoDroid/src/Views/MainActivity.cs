@@ -88,6 +88,13 @@ namespace Velbezo.Droid.Views
             RequestReview();
         }
 
+        protected override void OnDestroy()
+        {
+            // The banner is released with the activity, so its listener does not keep it alive.
+            adView?.Destroy();
+            base.OnDestroy();
+        }
+
         #region Events
         public bool OnNavigationItemSelected(IMenuItem menuItem)
         {
@@ -155,8 +162,8 @@ namespace Velbezo.Droid.Views
         private void RequestReview()
         {
             // Asks at most once per day and only after the app has run more than ten times; the
-            // stored date is in UTC while the check uses local Today.
-            if (SettingsService.LastRequestReviewDate < DateTime.Today && SettingsService.AppRunCount > 10)
+            // stored date and the check are both in UTC.
+            if (SettingsService.LastRequestReviewDate < DateTime.UtcNow.Date && SettingsService.AppRunCount > 10)
             {
                 SettingsService.LastRequestReviewDate = DateTime.UtcNow;
 
