@@ -10,14 +10,10 @@ namespace Velbezo.Data
 		/// </summary>
 		public static string GetJsonData(string filename)
 		{
-			var pswText = string.Empty;
-
 			using (StreamReader r = new(Assembly.GetExecutingAssembly().GetManifestResourceStream($"Velbezo.Data.Json.{filename}.json")))
 			{
-				pswText = r.ReadToEnd();
+				return r.ReadToEnd();
 			}
-
-			return pswText;
 		}
 	}
 }

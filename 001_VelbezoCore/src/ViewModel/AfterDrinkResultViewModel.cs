@@ -45,9 +45,7 @@ namespace Velbezo.Core.ViewModel
             {
                 // The countdown runs to soberResult, the shown sober time. For example, a gap of
                 // 3 h 5 min shows as "3 h 05 min".
-                var end = new TimeSpan(soberResult.Date.Ticks);
-                var dTNow = new TimeSpan(DateTime.Now.Ticks);
-                var diff = end - dTNow;
+                var diff = soberResult.Date - DateTime.Now;
 
                 InfoText = $"{GetTranslation(LanguageKey.TimeToFullSobriety)} {(int)diff.TotalHours} h {diff.Minutes:00} min.";
             }

@@ -136,9 +136,9 @@ namespace Velbezo.Core.ViewModel
 			if (SettingsService.HeightUnit == Unit.Cm)
 			{
 				int.TryParse(HeightCm, NumberStyles.Integer, CultureInfo.InvariantCulture, out heightCm);
-				var fF = Common.ConvertCmToFtIn(heightCm);
-				heightFt = fF.Key;
-				heightIn = fF.Value;
+				var ftIn = Common.ConvertCmToFtIn(heightCm);
+				heightFt = ftIn.Key;
+				heightIn = ftIn.Value;
 			}
 			else
 			{

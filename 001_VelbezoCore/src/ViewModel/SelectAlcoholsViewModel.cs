@@ -167,7 +167,7 @@ namespace Velbezo.Core.ViewModel
                     }
 
                     var liquidWeightG = GetLiquidWeight();
-                    var gAlcohol = GetAlcoholCount();
+                    var gAlcohol = GetGramsOfAlcohol();
                     // The first timestamp is pushed later by the stomach enum's integer value
                     // times 30 minutes, so the curve's start depends on the enum's numeric order.
                     var endTime = startTime.AddMinutes((int)stomachState * 30);
@@ -221,9 +221,9 @@ namespace Velbezo.Core.ViewModel
                     var models = Helpers.GetDateAndValueModels(results);
                     // Grams of pure alcohol over all drinks: ml times percent/100 times 0.79 g/ml
                     // ethanol density, e.g. 500 ml at 5% gives 19.75 g.
-                    var promillesMax = SelectedAlcohols.Sum(x => x.Count * ((x.AmountInMl * (x.AlcoholContent / 100)) * 0.79));
+                    var gramsOfAlcohol = SelectedAlcohols.Sum(x => x.Count * ((x.AmountInMl * (x.AlcoholContent / 100)) * 0.79));
 
-                    await NavigationService.Navigate<AfterDrinkResultViewModel, ResultDetailsModel>(new ResultDetailsModel(models, promillesMax));
+                    await NavigationService.Navigate<AfterDrinkResultViewModel, ResultDetailsModel>(new ResultDetailsModel(models, gramsOfAlcohol));
                 }
                 catch (Exception e)
                 {
@@ -339,19 +339,19 @@ namespace Velbezo.Core.ViewModel
             }
         }
 
-        private double GetAlcoholCount()
+        private double GetGramsOfAlcohol()
         {
             double gAlcohol = 0.0;
 
-            foreach (var a in SelectedAlcohols)
+            foreach (var alcohol in SelectedAlcohols)
             {
                 // Percent turned into a fraction of volume; multiplying by 0.79 below turns
                 // ethanol ml into grams.
-                var alcoholAmountInLiter = a.AlcoholContent * 0.01;
+                var alcoholFraction = alcohol.AlcoholContent * 0.01;
 
-                for (int i = 0; i < a.Count; i++)
+                for (int i = 0; i < alcohol.Count; i++)
                 {
-                    gAlcohol += (a.AmountInMl * alcoholAmountInLiter * 0.79);
+                    gAlcohol += (alcohol.AmountInMl * alcoholFraction * 0.79);
                 }
             }
 
@@ -366,23 +366,23 @@ namespace Velbezo.Core.ViewModel
         private double GetLiquidWeight()
         {
             // Height in metres, squared below for BMI; a height of zero divides by zero.
-            var bmiTypeValue = SettingsService.HeightCm * 0.01;
-            var bmiValue = SettingsService.WeightKg / (bmiTypeValue * bmiTypeValue);
+            var heightInMeters = SettingsService.HeightCm * 0.01;
+            var bmiValue = SettingsService.WeightKg / (heightInMeters * heightInMeters);
             var weightValue = SettingsService.WeightKg * GetGenderBmiValue(sex);
 
             if (bmiValue > 25)
             {
-                var gr = (bmiValue - 25) * (bmiTypeValue * bmiTypeValue);
-                var pw = 0.15 * gr;
-                weightValue += pw;
+                var excessWeight = (bmiValue - 25) * (heightInMeters * heightInMeters);
+                var correction = 0.15 * excessWeight;
+                weightValue += correction;
             }
 
             if (bmiValue < 18.5)
             {
                 // Below BMI 18.5 the term is negative, so underweight users lose body water.
-                var gr = (bmiValue - 18.5) * (bmiTypeValue * bmiTypeValue);
-                var pw = 0.15 * gr;
-                weightValue += pw;
+                var excessWeight = (bmiValue - 18.5) * (heightInMeters * heightInMeters);
+                var correction = 0.15 * excessWeight;
+                weightValue += correction;
             }
 
             return weightValue;
@@ -476,14 +476,14 @@ namespace Velbezo.Core.ViewModel
                         // The suggestions are loaded here when ViewCreated's load has not finished.
                         if (AutoCompleteList == null) await RefreshAlcohols();
 
-                        var isAlcoholNameValid = AutoCompleteList.Where(i => i.Name.RemoveSpecialChars().Contains(_currentTextHint.RemoveSpecialChars()));
+                        var filteredItems = AutoCompleteList.Where(i => i.Name.RemoveSpecialChars().Contains(_currentTextHint.RemoveSpecialChars()));
 
-                        if (isAlcoholNameValid.Count() > 0)
+                        if (filteredItems.Count() > 0)
                         {
                             // The "add alcohol" entry always ends the list so the user can create
                             // a drink that wasn't found; it is added before the list is assigned,
                             // so overlapping searches never add to each other's list.
-                            Items = isAlcoholNameValid.Append(new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true)).ToList();
+                            Items = filteredItems.Append(new AfterDrinkAlcoholModel(new AlcoholEntity(GetTranslation(LanguageKey.AddNewAlcohol), "ic_add", AlcoholType.Beer), true)).ToList();
                         }
                         else
                         {
