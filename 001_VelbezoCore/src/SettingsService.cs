@@ -52,9 +52,9 @@ namespace Velbezo.Core
         {
             get
             {
-                // Enums are stored as JSON text, and a stored "0" deserializes to the enum member
-                // with value 0.
-                return JsonConvert.DeserializeObject<Sex>(AppSettings.GetValueOrDefault(SEX, (0).ToString()));
+                // Enums are stored as JSON text; the default is Male's numeric value as text, which
+                // Newtonsoft reads into the enum.
+                return JsonConvert.DeserializeObject<Sex>(AppSettings.GetValueOrDefault(SEX, ((int)Sex.Male).ToString()));
             }
             set
             {

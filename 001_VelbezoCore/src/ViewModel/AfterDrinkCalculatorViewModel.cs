@@ -23,14 +23,14 @@ namespace Velbezo.Core.ViewModel
 
         public AfterDrinkCalculatorViewModel(ILoggerFactory logProvider, IMvxNavigationService navigationService) : base(logProvider, navigationService)
         {
-            // The radio values 0, 1 and 2 are cast straight to Stomach when the popup is
-            // confirmed, so they must match the enum's numeric values. Neutral is preselected to
-            // agree with the initial selectedStomachCondition.
+            // The radio values are the Stomach values, cast straight back when the popup is
+            // confirmed. HalfFull is preselected to agree with the initial
+            // selectedStomachCondition.
             _defaultStomachContitionsRadioModels = new List<RadioModel>
             {
-                new RadioModel(GetTranslation(LanguageKey.Empty),0,false),
-                new RadioModel(GetTranslation(LanguageKey.HalfFull),1,true),
-                new RadioModel(GetTranslation(LanguageKey.Full),2,false)
+                new RadioModel(GetTranslation(LanguageKey.Empty),(int)Stomach.Empty,false),
+                new RadioModel(GetTranslation(LanguageKey.HalfFull),(int)Stomach.HalfFull,true),
+                new RadioModel(GetTranslation(LanguageKey.Full),(int)Stomach.Full,false)
             };
 
             stomachContitionsRadioModels = _defaultStomachContitionsRadioModels;
@@ -104,7 +104,7 @@ namespace Velbezo.Core.ViewModel
 
         string GetStomachConditionText()
         {
-            // Any value other than Empty or Neutral shows the full-stomach text.
+            // Any value other than Empty or HalfFull shows the full-stomach text.
             return GetTranslation(selectedStomachCondition == Stomach.Empty ? LanguageKey.Empty : selectedStomachCondition == Stomach.HalfFull ? LanguageKey.HalfFull : LanguageKey.Full);
         }
 

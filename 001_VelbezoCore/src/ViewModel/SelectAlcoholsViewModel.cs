@@ -169,8 +169,8 @@ namespace Velbezo.Core.ViewModel
                     var liquidWeightG = GetLiquidWeight();
                     var gAlcohol = GetGramsOfAlcohol();
                     // The first timestamp is pushed later by the stomach enum's integer value
-                    // times 30 minutes, so the curve's start depends on the enum's numeric order.
-                    var endTime = startTime.AddMinutes((int)stomachState * 30);
+                    // times one interval, so the curve's start depends on the enum's numeric order.
+                    var endTime = startTime.AddMinutes((int)stomachState * intervalMinutes);
 
                     var intervalCount = (double)duration.TotalMinutes / intervalMinutes;
                     var promille = 0.0;

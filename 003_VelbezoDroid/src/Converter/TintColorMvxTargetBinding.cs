@@ -26,7 +26,7 @@ namespace Velbezo.Droid.Converter
          {
              // API level 29 is the first to offer BlendModeColorFilter. Older levels use the
              // PorterDuff overload with the same SrcAtop blending.
-             if ((int)Build.VERSION.SdkInt >= 29)
+             if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
              {
                 // SrcAtop recolours only the drawable's non-transparent pixels, so the bar's shape
                 // is kept.

@@ -66,7 +66,7 @@ namespace Velbezo.Droid.View
         {
             // API 29 added BlendModeColorFilter; older versions need the PorterDuff overload. The
             // null check covers only menuItem, not its Icon.
-            if ((int)Build.VERSION.SdkInt >= 29)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
             {
                 menuItem?.Icon.SetColorFilter(new BlendModeColorFilter(color, BlendMode.SrcAtop));
             }
