@@ -138,7 +138,7 @@ namespace Velbezo.Core
 
         public static int ConvertLbToKg(double lb)
         {
-            return (int)Math.Round(lb *= 0.45359237);
+            return (int)Math.Round(lb * 0.45359237);
         }
 
         public static int ConvertKgToLb(double kg)

@@ -204,8 +204,7 @@ namespace Velbezo.Core.ViewModel
                             return;
                         }
 
-                        var parsedContent = 0d;
-                        double.TryParse(content, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out parsedContent);
+                        double.TryParse(content, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out var parsedContent);
 
                         Data.Entity.AlcoholEntity alcohol;
 

@@ -206,12 +206,7 @@ namespace Velbezo.Core.ViewModel
             // Continue is not called here.
             if (SettingsService.DuringDrinkCalculatorViewAppearedCount > 2)
             {
-                var time = SettingsService.LastInterstitialDisplayDate.AddMinutes(2);
-
-
-                int result = (time.CompareTo(DateTime.UtcNow));
-
-                if (result <= 0)
+                if (SettingsService.LastInterstitialDisplayDate.AddMinutes(2).CompareTo(DateTime.UtcNow) <= 0)
                 {
                     this.ShowAdEvent?.Invoke(null, EventArgs.Empty);
                     return true;
@@ -376,9 +371,8 @@ namespace Velbezo.Core.ViewModel
             this.GramsOfAlcohol = "0 g";
             this.SoberTime = "-";
 
-            var data = string.Empty;
-            SettingsService.SelectedAlcohols = data;
-            SettingsService.Results = data;
+            SettingsService.SelectedAlcohols = string.Empty;
+            SettingsService.Results = string.Empty;
 
             this.RefreshChartEvent?.Invoke(null, EventArgs.Empty);
         }

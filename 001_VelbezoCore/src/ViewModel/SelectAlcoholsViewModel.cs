@@ -172,7 +172,7 @@ namespace Velbezo.Core.ViewModel
                     // times one interval, so the curve's start depends on the enum's numeric order.
                     var endTime = startTime.AddMinutes((int)stomachState * intervalMinutes);
 
-                    var intervalCount = (double)duration.TotalMinutes / intervalMinutes;
+                    var intervalCount = duration.TotalMinutes / intervalMinutes;
                     var promille = 0.0;
 
                     // The loop only runs for whole intervals: 75 minutes gives intervalCount 2.5
@@ -183,7 +183,7 @@ namespace Velbezo.Core.ViewModel
                     {
                         // Example: 40 g, 49 kg liquid weight, 60 minutes (2 intervals), empty
                         // stomach: step 1 gives 20/49 - 0.5*0.115 = 0.35.
-                        promille = (gAlcohol / intervalCount * i) / liquidWeightG - (double)duration.TotalMinutes / 60 / intervalCount * i * GetStomachBurnValue(stomachState);
+                        promille = (gAlcohol / intervalCount * i) / liquidWeightG - duration.TotalMinutes / 60 / intervalCount * i * GetStomachBurnValue(stomachState);
 
                         if (promille < 0.0)
                         {
