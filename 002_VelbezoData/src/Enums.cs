@@ -80,8 +80,8 @@ namespace Velbezo.Data.Enums
 		}
 
 		/// <summary>
-		/// Keys appear to be matched by name, so renaming a member needs the same change wherever
-		/// the text for it is defined.
+		/// Keys are looked up by name, so renaming a member needs the same change wherever the text
+		/// for it is defined.
 		/// </summary>
 		public enum LanguageKey
 		{

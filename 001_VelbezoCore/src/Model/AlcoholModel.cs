@@ -101,7 +101,7 @@ namespace Velbezo.Core.Model
                 else if (alcoholType == AlcoholType.StrongAlcohol) return 200;
             }
 
-            // Reached only for a type that is not Beer, Wine or Spirit.
+            // Reached only for a type that is not Beer, Wine or StrongAlcohol.
             return 0;
         }
 

@@ -154,14 +154,14 @@ namespace Velbezo.Core.ViewModel
         {
             get
             {
-                // ProcessIsBusy with 50 appears to guard against repeated taps while navigation
-                // runs; every command on this screen uses the same pattern.
+                // ProcessIsBusy with 50 guards against repeated taps while navigation runs; every
+                // command on this screen uses the same pattern.
                 return _showAddAlcoholCommand ??= new MvxAsyncCommand(async () =>
                 {
                     await ProcessIsBusy(async () =>
                     {
                         // Passing null opens the add form empty. Its result comes back through
-                        // RefreshAlcoholMessage rather than through this call.
+                        // RefreshManageAlcoholMessage rather than through this call.
                         await NavigationService.Navigate<AddOrUpdateAlcoholViewModel, CustomAlcoholModel>(null);
                     }, 50);
                 });

@@ -152,8 +152,7 @@ namespace Velbezo.Droid.Views
             adView.AdUnitId = "ca-app-pub-0000000000000000/0000000000";
             bannerContainer.AddView(adView);
 
-            // The size is computed from the activity, presumably after the view is added to the
-            // container.
+            // The size is computed from the activity, after the view is added to the container.
             adView.AdSize = AndroidHelper.GetAdSize(this);
             adView.AdListener = new Listeners.BannerAdListener(adView, this);
             adView.LoadAd(Common.BaseAdManager.GetAdRequest());
