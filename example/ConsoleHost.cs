@@ -1,5 +1,5 @@
 // The start: a console stand-in for the Android host (Setup.cs, SplashScreen.cs and the views of
-// 003_VelbezoDroid/src/View). It registers what Setup registers, starts the app, presents each
+// Velbezo.Droid/src/View). It registers what Setup registers, starts the app, presents each
 // view model as a view would and reads commands from its input.
 using System;
 using System.Collections;
