@@ -31,9 +31,9 @@ namespace Velbezo.Core.ViewModel
             var newResults = parameter.Results.Where(x => x.Value != -1).ToList();
             // The peak value is found over all points. The search for the sober point starts at
             // the peak, so low values on the rising side are not taken as sober.
-            var lastResult = newResults.FirstOrDefault(x => x.Value == parameter.Results.Max(y => y.Value));
+            var peakResult = newResults.FirstOrDefault(x => x.Value == parameter.Results.Max(y => y.Value));
 
-            var index = newResults.IndexOf(lastResult);
+            var index = newResults.IndexOf(peakResult);
 
             // The first point at or after the peak whose value is at or below the user's selected
             // limit; without one, the last point; without any point, none.

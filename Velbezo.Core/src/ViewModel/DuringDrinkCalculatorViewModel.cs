@@ -237,7 +237,7 @@ namespace Velbezo.Core.ViewModel
                 var dateTimeStart = this.SelectedAlcohols.Min(x => x.Date);
                 var dateTimeEnd = this.SelectedAlcohols.Max(x => x.Date);
 
-                double alcoholInBloodPerBodyMass = 0;
+                double previousAlcoholInBlood = 0;
                 double currentPromil = 0;
 
                 // This holds the largest single-minute intake, not the total for the evening, and
@@ -289,7 +289,7 @@ namespace Velbezo.Core.ViewModel
                     // the amount never goes negative, and this minute's intake is added after the
                     // subtraction. Example: 80 kg loses 0.128 g a minute, so 12.64 g drops to zero
                     // in about 99 minutes.
-                    var alcoholInBlood = Math.Max(alcoholInBloodPerBodyMass - (0.0016 * this.weight), 0) + alcoholInGrams;
+                    var alcoholInBlood = Math.Max(previousAlcoholInBlood - (0.0016 * this.weight), 0) + alcoholInGrams;
 
                     // The per mille figure is grams in blood over total body water, times 0.8.
                     // Example: 12.64 g with 40 L of body water gives 12.64 / 40 * 0.8 = 0.2528,
@@ -308,7 +308,7 @@ namespace Velbezo.Core.ViewModel
 
                     results.Add(new ResultValueModel(dateTimeStart, currentPromil));
                     dateTimeStart = dateTimeStart.AddMinutes(1);
-                    alcoholInBloodPerBodyMass = alcoholInBlood;
+                    previousAlcoholInBlood = alcoholInBlood;
                 }
 
                 GramsOfAlcohol = (Math.Round(maxGramsOfAlcohol, 2).ToString("0.0")).ToDoubleString() + " g";

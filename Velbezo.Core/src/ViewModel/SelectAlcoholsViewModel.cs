@@ -166,7 +166,7 @@ namespace Velbezo.Core.ViewModel
                         return;
                     }
 
-                    var liquidWeightG = GetLiquidWeight();
+                    var liquidWeight = GetLiquidWeight();
                     var gAlcohol = GetGramsOfAlcohol();
                     // The first timestamp is pushed later by the stomach enum's integer value
                     // times one interval, so the curve's start depends on the enum's numeric order.
@@ -183,7 +183,7 @@ namespace Velbezo.Core.ViewModel
                     {
                         // Example: 40 g, 49 kg liquid weight, 60 minutes (2 intervals), empty
                         // stomach: step 1 gives 20/49 - 0.5*0.115 = 0.35.
-                        promille = (gAlcohol / intervalCount * i) / liquidWeightG - duration.TotalMinutes / 60 / intervalCount * i * GetStomachBurnValue(stomachState);
+                        promille = (gAlcohol / intervalCount * i) / liquidWeight - duration.TotalMinutes / 60 / intervalCount * i * GetStomachBurnValue(stomachState);
 
                         if (promille < 0.0)
                         {
@@ -368,7 +368,7 @@ namespace Velbezo.Core.ViewModel
             // Height in metres, squared below for BMI; a height of zero divides by zero.
             var heightInMeters = SettingsService.HeightCm * 0.01;
             var bmiValue = SettingsService.WeightKg / (heightInMeters * heightInMeters);
-            var weightValue = SettingsService.WeightKg * GetGenderBmiValue(sex);
+            var weightValue = SettingsService.WeightKg * GetSexFactor(sex);
 
             if (bmiValue > 25)
             {
@@ -391,7 +391,7 @@ namespace Velbezo.Core.ViewModel
         /// <summary>
         /// Unknown values fall back to the male factor.
         /// </summary>
-        private double GetGenderBmiValue(Sex sex)
+        private double GetSexFactor(Sex sex)
         {
             switch (sex)
             {

@@ -43,23 +43,23 @@ namespace Velbezo.Core.ViewModel
           {
               // Entries are matched by Id; no match means the list and the edited drink are out of
               // step.
-              var selectedDBAlcohol = SelectedAlcohols.FirstOrDefault(x => x.Id == message.Alcohol.Id);
-              if (selectedDBAlcohol != null)
+              var selectedAlcohol = SelectedAlcohols.FirstOrDefault(x => x.Id == message.Alcohol.Id);
+              if (selectedAlcohol != null)
               {
                   // The fields are copied one by one onto the existing object so that the bound
                   // item stays the same instance. Date and DateText are not copied.
-                  selectedDBAlcohol.Name = message.Alcohol.Name;
-                  selectedDBAlcohol.AlcoholContent = message.Alcohol.AlcoholContent;
-                  selectedDBAlcohol.ContentText = message.Alcohol.ContentText;
-                  selectedDBAlcohol.AmountInMl = message.Alcohol.AmountInMl;
-                  selectedDBAlcohol.AmountInCl = message.Alcohol.AmountInCl;
-                  selectedDBAlcohol.AmountInOzUs = message.Alcohol.AmountInOzUs;
-                  selectedDBAlcohol.AmountInOzUk = message.Alcohol.AmountInOzUk;
-                  selectedDBAlcohol.AmountText = message.Alcohol.AmountText;
-                  selectedDBAlcohol.AlcoholType = message.Alcohol.AlcoholType;
-                  selectedDBAlcohol.AlcoholTypeId = message.Alcohol.AlcoholTypeId;
-                  selectedDBAlcohol.Icon = message.Alcohol.Icon;
-                  selectedDBAlcohol.Id = message.Alcohol.Id;
+                  selectedAlcohol.Name = message.Alcohol.Name;
+                  selectedAlcohol.AlcoholContent = message.Alcohol.AlcoholContent;
+                  selectedAlcohol.ContentText = message.Alcohol.ContentText;
+                  selectedAlcohol.AmountInMl = message.Alcohol.AmountInMl;
+                  selectedAlcohol.AmountInCl = message.Alcohol.AmountInCl;
+                  selectedAlcohol.AmountInOzUs = message.Alcohol.AmountInOzUs;
+                  selectedAlcohol.AmountInOzUk = message.Alcohol.AmountInOzUk;
+                  selectedAlcohol.AmountText = message.Alcohol.AmountText;
+                  selectedAlcohol.AlcoholType = message.Alcohol.AlcoholType;
+                  selectedAlcohol.AlcoholTypeId = message.Alcohol.AlcoholTypeId;
+                  selectedAlcohol.Icon = message.Alcohol.Icon;
+                  selectedAlcohol.Id = message.Alcohol.Id;
               }
               else
               {

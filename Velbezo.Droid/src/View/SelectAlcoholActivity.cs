@@ -27,17 +27,17 @@ namespace Velbezo.Droid.View
         /// </summary>
         private class StartDateSelectedListener : Java.Lang.Object, SingleDateAndTimePickerDialog.IListener
         {
-            private readonly SelectAlcoholActivity _fragment;
-            public StartDateSelectedListener(SelectAlcoholActivity fragment)
+            private readonly SelectAlcoholActivity _activity;
+            public StartDateSelectedListener(SelectAlcoholActivity activity)
             {
-                _fragment = fragment;
+                _activity = activity;
             }
 
             public void OnDateSelected(Date p0)
             {
                 var date = p0.ConvertToDateTime();
-                _fragment.ViewModel.DrinkTime = date;
-                _fragment.ViewModel.DrinkTimeText = _fragment.ViewModel.GetDateString(date);
+                _activity.ViewModel.DrinkTime = date;
+                _activity.ViewModel.DrinkTimeText = _activity.ViewModel.GetDateString(date);
             }
         }
 
@@ -65,7 +65,7 @@ namespace Velbezo.Droid.View
             ViewModel.SelectDrinkTimeEvent += SelectDrinkTimeEvent_Handler;
 
             int nightModeColor = ContextCompat.GetColor(this, Resource.Color.light_black_color);
-            int dayLightModelColor = ContextCompat.GetColor(this, Resource.Color.light_theme_primary_color);
+            int dayModeColor = ContextCompat.GetColor(this, Resource.Color.light_theme_primary_color);
 
             // Picker colours are inverted against the background in night mode so title and wheel
             // stay readable on either theme.
@@ -73,9 +73,9 @@ namespace Velbezo.Droid.View
                .BottomSheet()
                .Curved()
                .Title(ViewModel.GetTranslation(Data.Enums.LanguageKey.SELECT_DRINK_TIME))
-               .BackgroundColor(SettingsService.IsNightMode ? nightModeColor : dayLightModelColor)
-               .TitleTextColor(SettingsService.IsNightMode ? dayLightModelColor : nightModeColor)
-               .MainColor(SettingsService.IsNightMode ? dayLightModelColor : nightModeColor)
+               .BackgroundColor(SettingsService.IsNightMode ? nightModeColor : dayModeColor)
+               .TitleTextColor(SettingsService.IsNightMode ? dayModeColor : nightModeColor)
+               .MainColor(SettingsService.IsNightMode ? dayModeColor : nightModeColor)
                .Listener(new StartDateSelectedListener(this))
                .Build();
 
