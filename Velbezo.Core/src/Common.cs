@@ -72,15 +72,15 @@ namespace Velbezo.Core
         {
             if (SettingsService.SelectedLimit == 0 || value > SettingsService.SelectedLimit)
             {
-                return Constants.COLOR_LIGH_RED;
+                return Constants.COLOR_LIGHT_RED;
             }
             else if (value <= SettingsService.SelectedLimit && value > SettingsService.SelectedLimit / 2)
             {
-                return Constants.COLOR_LIGH_ORANGE;
+                return Constants.COLOR_LIGHT_ORANGE;
             }
             else
             {
-                return Constants.COLOR_LIGH_GREEN;
+                return Constants.COLOR_LIGHT_GREEN;
             }
         }
 

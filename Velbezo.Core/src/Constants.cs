@@ -16,9 +16,9 @@ namespace Velbezo.Core
      
         public static Color COLOR_PRIMARY = Color.FromArgb(213, 0, 0);
         public static Color COLOR_SHARK = Color.FromArgb(27, 30, 33);
-        public static Color COLOR_LIGH_RED = Color.FromArgb(255, 71, 71);
-        public static Color COLOR_LIGH_ORANGE = Color.FromArgb(255, 139, 71);
-        public static Color COLOR_LIGH_GREEN = Color.FromArgb(97, 255, 97);
+        public static Color COLOR_LIGHT_RED = Color.FromArgb(255, 71, 71);
+        public static Color COLOR_LIGHT_ORANGE = Color.FromArgb(255, 139, 71);
+        public static Color COLOR_LIGHT_GREEN = Color.FromArgb(97, 255, 97);
 
         public const string PRIVACY_POLICY_URL = "https://www.app-site.example/apps/velbezo/privacy-policy-en.html";
         public const string PRIVACY_POLICY_URL_DARK = "https://www.app-site.example/apps/velbezo/privacy-policy-en-dark.html";

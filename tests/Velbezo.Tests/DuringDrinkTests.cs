@@ -205,12 +205,12 @@ namespace Velbezo.Tests
         {
             TestApp.NewPhone();
             SettingsService.SelectedLimit = 0.5;
-            Assert.Equal(Constants.COLOR_LIGH_RED, new ResultValueModel(DateTime.Now, 0.6).ProgressColor);
-            Assert.Equal(Constants.COLOR_LIGH_ORANGE, new ResultValueModel(DateTime.Now, 0.5).ProgressColor);
-            Assert.Equal(Constants.COLOR_LIGH_GREEN, new ResultValueModel(DateTime.Now, 0.25).ProgressColor);
+            Assert.Equal(Constants.COLOR_LIGHT_RED, new ResultValueModel(DateTime.Now, 0.6).ProgressColor);
+            Assert.Equal(Constants.COLOR_LIGHT_ORANGE, new ResultValueModel(DateTime.Now, 0.5).ProgressColor);
+            Assert.Equal(Constants.COLOR_LIGHT_GREEN, new ResultValueModel(DateTime.Now, 0.25).ProgressColor);
             SettingsService.SelectedLimit = 0;
             var value = new ResultValueModel(DateTime.Now, 0.1);
-            Assert.Equal(Constants.COLOR_LIGH_RED, value.ProgressColor);
+            Assert.Equal(Constants.COLOR_LIGHT_RED, value.ProgressColor);
 
             value.SetProgress(0.4);
             Assert.Equal(25, value.Progress);

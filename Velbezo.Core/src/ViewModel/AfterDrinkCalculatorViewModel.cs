@@ -17,8 +17,8 @@ namespace Velbezo.Core.ViewModel
     /// </summary>
     public class AfterDrinkCalculatorViewModel : BaseInterstitialAdViewModel
     {
-        readonly List<RadioModel> _defaultStomachContitionsRadioModels;
-        List<RadioModel> stomachContitionsRadioModels;
+        readonly List<RadioModel> _defaultStomachConditionsRadioModels;
+        List<RadioModel> stomachConditionsRadioModels;
         Stomach selectedStomachCondition;
 
         public AfterDrinkCalculatorViewModel(ILoggerFactory logProvider, IMvxNavigationService navigationService) : base(logProvider, navigationService)
@@ -26,14 +26,14 @@ namespace Velbezo.Core.ViewModel
             // The radio values are the Stomach values, cast straight back when the popup is
             // confirmed. HalfFull is preselected to agree with the initial
             // selectedStomachCondition.
-            _defaultStomachContitionsRadioModels = new List<RadioModel>
+            _defaultStomachConditionsRadioModels = new List<RadioModel>
             {
                 new RadioModel(GetTranslation(LanguageKey.Empty),(int)Stomach.Empty,false),
                 new RadioModel(GetTranslation(LanguageKey.HalfFull),(int)Stomach.HalfFull,true),
                 new RadioModel(GetTranslation(LanguageKey.Full),(int)Stomach.Full,false)
             };
 
-            stomachContitionsRadioModels = _defaultStomachContitionsRadioModels;
+            stomachConditionsRadioModels = _defaultStomachConditionsRadioModels;
 
             selectedStomachCondition = Stomach.HalfFull;
 
@@ -138,15 +138,15 @@ namespace Velbezo.Core.ViewModel
         {
             await ProcessIsBusy(() =>
             {
-                popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.StomachCondition), stomachContitionsRadioModels,
+                popupService.ShowRadioGroupPopup(GetTranslation(LanguageKey.StomachCondition), stomachConditionsRadioModels,
                            () =>
                            {
                                // This relies on one radio option being selected when the popup is
                                // confirmed.
-                               selectedStomachCondition = (Stomach)stomachContitionsRadioModels.FirstOrDefault(x => x.IsSelected).Value;
+                               selectedStomachCondition = (Stomach)stomachConditionsRadioModels.FirstOrDefault(x => x.IsSelected).Value;
                                SelectedStomachConditionText = GetStomachConditionText();
                            },
-                           () => { stomachContitionsRadioModels.ForEach(x => x.IsSelected = x.Value == (int)selectedStomachCondition); });
+                           () => { stomachConditionsRadioModels.ForEach(x => x.IsSelected = x.Value == (int)selectedStomachCondition); });
             });
         }));
 

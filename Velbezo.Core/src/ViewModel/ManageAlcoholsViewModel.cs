@@ -59,7 +59,7 @@ namespace Velbezo.Core.ViewModel
             await base.Initialize();
             filters = GetDefaultFilterSettings();
             // Not awaited here, so Initialize can finish before the list is loaded.
-            SetAlcochols();
+            SetAlcohols();
         }
 
         public override void ViewCreated()
@@ -71,19 +71,19 @@ namespace Velbezo.Core.ViewModel
             {
                 if (message.MessageAction == MessageAction.Delete)
                 {
-                    // Looked up before the reload, because once SetAlcochols runs the deleted item
+                    // Looked up before the reload, because once SetAlcohols runs the deleted item
                     // is no longer in Alcohols and its index would be -1.
                     var alcohol = Alcohols.FirstOrDefault(x => x.Id == message.Alcohol.Id);
                     deletedAlcohol = new KeyValuePair<CustomAlcoholModel, int>(alcohol, Alcohols.IndexOf(alcohol));
 
-                    await SetAlcochols();
+                    await SetAlcohols();
                     // If no item with that Id is in the list, alcohol is null and reading Name
                     // throws.
                     DeleteAlcoholEvent?.Invoke(alcohol.Name, EventArgs.Empty);
                 }
                 else
                 {
-                    await SetAlcochols();
+                    await SetAlcohols();
                 }
             });
             deleteItemMessageToken = messenger.Subscribe<DeleteItemMessage>(async (message) =>
@@ -99,7 +99,7 @@ namespace Velbezo.Core.ViewModel
 
                         // Not awaited, so DeleteAlcoholEvent can fire before the reloaded list is
                         // assigned.
-                        SetAlcochols();
+                        SetAlcohols();
                         DeleteAlcoholEvent?.Invoke(alcohol.Name, EventArgs.Empty);
                     }
                     else
@@ -127,7 +127,7 @@ namespace Velbezo.Core.ViewModel
             // Adds the deleted drink back with its old Id, so anything keyed on that Id finds it
             // again.
             await _alcoholRepository.Add(new AlcoholEntity(deletedAlcohol.Key.Id, deletedAlcohol.Key.AlcoholTypeId, deletedAlcohol.Key.Name, deletedAlcohol.Key.AlcoholContent, deletedAlcohol.Key.Icon, deletedAlcohol.Key.AlcoholType, true));
-            SetAlcochols();
+            SetAlcohols();
         }
 
         public async Task AddAlcohol()
@@ -176,7 +176,7 @@ namespace Velbezo.Core.ViewModel
                     // Confirming stores the checked types. If nothing is checked, the list becomes
                     // empty.
                     selectedAlcoholTypes = filters.Where(x => x.IsChecked).Select(x => (AlcoholType)x.EnumValue).ToList();
-                    SetAlcochols();
+                    SetAlcohols();
                 }), new Action(() =>
                 {
                     // Cancelling rebuilds the checkboxes from the stored selection, which discards
@@ -206,7 +206,7 @@ namespace Velbezo.Core.ViewModel
             return false;
         }
 
-        private async Task SetAlcochols()
+        private async Task SetAlcohols()
         {
             List<CustomAlcoholModel> alcohols = (await _alcoholRepository.GetAll(true)).Select(x => new CustomAlcoholModel(x, messenger)).ToList();
             // Filters by the selected types and sorts by name; the whole collection is replaced,

@@ -399,7 +399,7 @@ namespace Velbezo.Core.ViewModel
 
         #endregion Commands
 
-        #region Data Managment
+        #region Data Management
         /// <summary>
         /// GetAll(false) loads the suggestion list. An exception here goes unobserved, because
         /// ViewCreated and the message handler do not await this call.
@@ -409,7 +409,7 @@ namespace Velbezo.Core.ViewModel
             allAlcohols = await _alcoholRepository.GetAll(false);
             AutoCompleteList = new MvxObservableCollection<AlcoholModel>(allAlcohols.Select(x => new AlcoholModel(x)));
         }
-        #endregion Data Managment
+        #endregion Data Management
 
         #region Getters/Setters
 
