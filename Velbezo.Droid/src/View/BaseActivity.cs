@@ -161,7 +161,7 @@ namespace Velbezo.Droid.View
 
         protected string GetTranslation(LanguageKey languageKey)
         {
-            return (ViewModel as BaseViewModel).GetTranslation(languageKey);
+            return BaseViewModel.GetTranslation(languageKey);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace Velbezo.Droid.View
 
             _doubleBackToExitPressedOnce = true;
 
-            (ViewModel as BaseViewModel).ShowToast(LanguageKey.PressBackAgainToClose);
+            BaseViewModel.ShowToast(LanguageKey.PressBackAgainToClose);
 
             Task.Run(async () =>
             {

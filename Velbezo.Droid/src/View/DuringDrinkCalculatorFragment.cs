@@ -46,7 +46,7 @@ namespace Velbezo.Droid.View
 
         public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            ((MainActivity)Activity).SetToolbar(GetTranslation(LanguageKey.POSSIBLE_DRUNKNESS), false);
+            MainActivity.SetToolbar(GetTranslation(LanguageKey.POSSIBLE_DRUNKNESS), false);
 
             // Subscribed in OnCreateView and removed in OnDestroyView, so a recreated view never
             // gets the events twice.
@@ -80,9 +80,9 @@ namespace Velbezo.Droid.View
                 // the toolbar and ad work are skipped then.
                 if (value && Activity != null)
                 {
-                    ((MainActivity)Activity).SetToolbar(GetTranslation(LanguageKey.POSSIBLE_DRUNKNESS), false);
+                    MainActivity.SetToolbar(GetTranslation(LanguageKey.POSSIBLE_DRUNKNESS), false);
 
-                    ((MainActivity)Activity).bottomNavigation.SelectedItemId = Resource.Id.navigation_calculator;
+                    MainActivity.bottomNavigation.SelectedItemId = Resource.Id.navigation_calculator;
 
                     // Each time the tab becomes visible the count goes up and an interstitial is
                     // preloaded, so one is ready when ShowAdEvent fires.

@@ -108,9 +108,9 @@ namespace Velbezo.Droid.View
                 // become true while attached.
                 if (value)
                 {
-                    ((MainActivity)Activity).SetToolbar(GetTranslation(LanguageKey.MANAGE_ALCOHOLS), false);
+                    MainActivity.SetToolbar(GetTranslation(LanguageKey.MANAGE_ALCOHOLS), false);
 
-                    ((MainActivity)Activity).bottomNavigation.SelectedItemId = Resource.Id.navigation_manage_alcohols;
+                    MainActivity.bottomNavigation.SelectedItemId = Resource.Id.navigation_manage_alcohols;
 
                     SettingsService.ManageAlcoholsViewAppearedCount += 1;
                     this.MainActivity.LoadInterstitialAd();
@@ -124,7 +124,7 @@ namespace Velbezo.Droid.View
             {
                 // The sender carries the deleted item's name; the snackbar stays until dismissed,
                 // and Undo restores the removed item.
-                ViewModel.ShowSnackbar(((MainActivity)Activity).coordinatorLayout, $"{GetTranslation(LanguageKey.NAME)} - {(string)sender}",
+                ViewModel.ShowSnackbar(MainActivity.coordinatorLayout, $"{GetTranslation(LanguageKey.NAME)} - {(string)sender}",
                     Snackbar.LengthIndefinite, LanguageKey.UNDO, async () => await ViewModel.RestoreRemovedItem());
             });
         }
