@@ -89,8 +89,7 @@ namespace Velbezo.Core
         /// </summary>
         public static int ConvertFtInToCm(int ft, int @in)
         {
-            return (int)Math.Round(((ft != 0 ? ft * 30.48 : 0)) +
-                (@in != 0 ? @in * 2.54 : 0));
+            return (int)Math.Round(ft * 30.48 + @in * 2.54);
         }
 
         public static int ConvertMlToOzUs(double ml)
@@ -130,8 +129,8 @@ namespace Velbezo.Core
         public static KeyValuePair<int, int> ConvertCmToFtIn(double value)
         {
             var ft = (int)(value * 0.0328084);
-            var @in = (int)(ft * 30.48);
-            @in = (int)((value - @in) * 0.39);
+            var feetInCm = (int)(ft * 30.48);
+            var @in = (int)((value - feetInCm) * 0.39);
 
             return new KeyValuePair<int, int>(ft, @in);
         }
