@@ -35,11 +35,12 @@ namespace Velbezo.Core
             Mvx.IoCProvider.RegisterSingleton<IMvxTextProvider>(new
                 MyResxTextProvider(AppResources.ResourceManager, culture));
 
-            // The repositories get an async connection over the database service's file, so they
+            // The repositories share one async connection over the database service's file, so they
             // must be registered after that service resolves.
             var databaseService = Mvx.IoCProvider.Resolve<IDatabaseService>();
-            Mvx.IoCProvider.RegisterSingleton<IAlcoholTypeRepository>(new AlcoholTypeRepository(new SQLite.SQLiteAsyncConnection(databaseService.Connection.DatabasePath)));
-            Mvx.IoCProvider.RegisterSingleton<IAlcoholRepository>(new AlcoholRepository(new SQLite.SQLiteAsyncConnection(databaseService.Connection.DatabasePath)));
+            var connection = new SQLite.SQLiteAsyncConnection(databaseService.Connection.DatabasePath);
+            Mvx.IoCProvider.RegisterSingleton<IAlcoholTypeRepository>(new AlcoholTypeRepository(connection));
+            Mvx.IoCProvider.RegisterSingleton<IAlcoholRepository>(new AlcoholRepository(connection));
 
             // Tables are created last, after the repositories are registered; the seed runs on
             // every start but inserts only into an empty table.
